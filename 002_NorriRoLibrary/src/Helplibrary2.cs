@@ -1,0 +1,76 @@
+using BepInEx;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Landfall;
+using Landfall.TABS;
+
+namespace QuasaVex
+{
+    [HarmonyLib.HarmonyPatch(typeof(UnitPersonality), "GetColors")]
+    internal class Help_UnitPersonality
+    {
+        public static bool campaign = false;
+        public static int currentdifficulty = 1;
+        public static List<Text> texts = new List<Text>();
+        public static List<float> yizhi = new List<float>();
+        private static bool Prefix(UnitPersonality __instance, ref EquipmentColor __result)
+        {
+            if (((campaign == false? false:campaign == true? Campaign.current.settings.allowClothing:false) ==false?HelpLibrary.Settings.AllowEquipments == null? true:HelpLibrary.Settings.AllowEquipments == false:false ))
+            {
+                return true;
+            }
+            if (texts == null)
+            {
+                texts = new List<Text>();
+            }
+            if (yizhi == null)
+            {
+                yizhi = new List<float>();
+            }
+            float num = showMeTheMoney.value;
+            float num2 = showMeTheTime.value;
+            float num3 = showMeTheTech.value;
+            float script = showMeTheScript.value;
+
+            yizhi.Add(num);
+            yizhi.Add(num2);
+            yizhi.Add(num3);
+            yizhi.Add(script);
+            yizhi.Sort();
+
+            float num4 = yizhi.Sum() / 1;
+
+            int maxColorValue = (int)((LandfallUnitDatabase.GetDatabase().colorPalette.Colors.Count * num4 * 1.2f));
+            int getColor = (int)UnityEngine.Random.Range(1f, maxColorValue);
+            while (getColor >= 0 && getColor < LandfallUnitDatabase.GetDatabase().colorPalette.Colors.Count)
+            {
+                if (LandfallUnitDatabase.GetDatabase().colorPalette.Colors[getColor] != null)
+                {
+                    bool canUseEquipmentColors = true;
+                    if (HelpLibrary.EquipmentColors != null)
+                    {
+                        if (__instance.enemyTechLevel.value < HelpLibrary.EquipmentColors[getColor].UploadNumber)
+                        {
+                            canUseEquipmentColors = false;
+                            getColor--;
+                        }
+                        EquipmentColor equipmentcolor = LandfallUnitDatabase.GetDatabase().colorPalette.Colors[getColor];
+                        __result = equipmentcolor;
+                        if (canUseEquipmentColors == true)
+                        {
+                            break;
+                        }
+                    }
+                }
+                else
+                {
+                    getColor--;
+                }
+            }
+            return false;
+        }
+    }
+}
