@@ -11,7 +11,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
-using QuasaVex;
 using DM;
 
 public class SLMATool
@@ -68,7 +67,7 @@ public class SLMATool
         {
             Debug.LogWarning("Instant");
             UnitBlueprint unitNT = UnityEngine.Object.Instantiate<UnitBlueprint>(unit);
-            unitNT.SetField<UnitBlueprint>("m_entity", new DatabaseEntity(Landfall.TABS.Workshop.WorkshopContentType.None)).GetField<DatabaseEntity>("m_entity").GenerateNewID();
+            ((DatabaseEntity)unitNT.SetField<UnitBlueprint>("m_entity", new DatabaseEntity(Landfall.TABS.Workshop.WorkshopContentType.None)).GetField<UnitBlueprint>("m_entity")).GenerateNewID();
             Debug.LogWarning("Instant");
             Dictionary<DatabaseID, UnitBlueprint> dic = ContentDatabase.Instance().LandfallContentDatabase.GetField<LandfallContentDatabase>("m_unitBlueprints") as Dictionary<DatabaseID, UnitBlueprint>;
             Debug.LogWarning("Instant");
@@ -93,7 +92,7 @@ public class SLMATool
         else
         {
             unitBlueprint = UnityEngine.Object.Instantiate<UnitBlueprint>((UnitBlueprint)SLMALoader.SDic["blueprints"]["UNIT_TRIBAL_CLUB"]);
-            unitBlueprint.SetField<UnitBlueprint>("m_entity", new DatabaseEntity(Landfall.TABS.Workshop.WorkshopContentType.None)).GetField<DatabaseEntity>("m_entity").GenerateNewID();
+            ((DatabaseEntity)unitBlueprint.SetField<UnitBlueprint>("m_entity", new DatabaseEntity(Landfall.TABS.Workshop.WorkshopContentType.None)).GetField<UnitBlueprint>("m_entity")).GenerateNewID();
             unitBlueprint.name = name;
             unitBlueprint.m_props = null;
             unitBlueprint.RightWeapon = null;

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using Landfall.TABS.Weapon;
 using UnityEngine;
-using UnityEngine.Networking;
 using Landfall.TABS;
 
 namespace QuasaVex
@@ -53,7 +52,7 @@ namespace QuasaVex
             UnityEngine.GameObject gameObject = new UnityEngine.GameObject();
             gameObject.name = "Loader";
             gameObject.hideFlags = UnityEngine.HideFlags.HideAndDontSave;
-            gameObject.AddComponent<SSLoader>().UI = myassetbundle.LoadAllAssets<UnityEngine.GameObject>()[0];
+            gameObject.AddComponent<global::SSLoader>().UI = myassetbundle.LoadAllAssets<UnityEngine.GameObject>()[0];
             UnityEngine.Object.DontDestroyOnLoad(gameObject);
             UnityEngine.Debug.LogError(myassetbundle.LoadAllAssets<UnityEngine.GameObject>()[0].transform.childCount);
             yield return new WaitForSecondsRealtime(0.5f);

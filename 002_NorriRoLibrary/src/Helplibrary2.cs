@@ -16,6 +16,10 @@ namespace QuasaVex
         public static int currentdifficulty = 1;
         public static List<Text> texts = new List<Text>();
         public static List<float> yizhi = new List<float>();
+        public static Slider showMeTheMoney;
+        public static Slider showMeTheTime;
+        public static Slider showMeTheTech;
+        public static Slider showMeTheScript;
         private static bool Prefix(UnitPersonality __instance, ref EquipmentColor __result)
         {
             if (((campaign == false? false:campaign == true? Campaign.current.settings.allowClothing:false) ==false?HelpLibrary.Settings.AllowEquipments == null? true:HelpLibrary.Settings.AllowEquipments == false:false ))

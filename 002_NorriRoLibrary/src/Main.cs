@@ -1,13 +1,8 @@
 using BepInEx;
 using BepInEx.Bootstrap;
-using BepInEx.Configuration;
 using QuasaVex;
-using Landfall.DevTools;
-using Landfall.Modding;
 using Landfall.TABS;
 using Landfall.TABS.AI;
-using Landfall.TABS.AI.Movement;
-using Landfall.TABS.GameMap;
 using Landfall.TABS.Workshop;
 using Landfall.TABS.Weapon;
 using Sirenix;
@@ -17,11 +12,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using HarmonyLib;
-using Landfall.TABS.Actions;
 
 namespace QuasaVex
 {

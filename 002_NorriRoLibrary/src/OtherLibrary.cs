@@ -4,26 +4,20 @@ using System.Linq;
 using System.Reflection;
 using BepInEx;
 using Landfall.TABS;
-using Landfall.TABS.GameMap;
 using UnityEngine.SceneManagement;
 using UnityEngine;
 using Landfall;
 
 namespace QuasaVex
 {
-    public static class OtherLibrary
+    public static partial class OtherLibrary
     {
         public static T1[] combineLists<T1>(T1[] l1, T1[] l2)
         {
             return l1.Concat(l2).ToArray();
         }
 
-        public static List<T1> combineLists<T1>(List<T1> l1, List<T1> l2)
-        {
-            return l1.Concat(l2).ToList();
-        }
-
-        public static void syncField(UnityEngine.Object target, string fieldName, object value)
+        public static void syncField(object target, string fieldName, object value)
         {
             FieldInfo field = target.GetType().GetField(fieldName, BindingFlags.Instance | BindingFlags.SetField | BindingFlags.GetField | BindingFlags.NonPublic | BindingFlags.Public);
             if (field != null)

@@ -7,7 +7,7 @@ using TMPro;
 
 namespace QuasaVex
 {
-    public class ListUI : MonoBehaviour
+    public class JalveviaListUI : MonoBehaviour
     {
         public void AddCell(string title, string info, string trigger)
         {

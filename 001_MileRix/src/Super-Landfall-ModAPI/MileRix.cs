@@ -1,6 +1,5 @@
 using QuasaVex;
 using Landfall.TABS;
-using Landfall.TABS.Revive;
 using Landfall.TABS.UnitEditor;
 using System.Collections.Generic;
 using System;
@@ -9,9 +8,7 @@ using System.Linq;
 using UnityEngine;
 using Landfall.TABS.Workshop;
 using DM;
-using TFBGames;
 using System.Collections;
-using BepInEx.Configuration;
 
 public class SLMALoader : MonoBehaviour
 {

@@ -5,13 +5,9 @@ using System.Reflection;
 using Landfall.TABS;
 using Landfall.TABS.AI.Components;
 using Landfall.TABS.AI.Components.Modifiers;
-using Landfall.TABS.GameMap;
-using Landfall.TABS.GUI.Huds;
 using Landfall.TABS.Workshop;
-using Pathfinding;
 using TMPro;
 using UnityEngine;
-using static Overlays;
 
 namespace QuasaVex
 {
@@ -30,6 +26,17 @@ namespace QuasaVex
         public static List<TABSCampaignLevelAsset> CampaignLevels = new List<TABSCampaignLevelAsset>();
         public static List<VoiceBundle> VoiceBundles = new List<VoiceBundle>();
         public static List<FactionIcon> FactionIcons = new List<FactionIcon>();
+        public static List<EquipmentColor> EquipmentColors = new List<EquipmentColor>();
+
+        public static class Settings
+        {
+            public static bool? AllowEquipments = null;
+        }
+
+        public static class ModList
+        {
+            public static List<string> OtherModAssetsData = new List<string>();
+        }
 
         public enum MoveType
         {

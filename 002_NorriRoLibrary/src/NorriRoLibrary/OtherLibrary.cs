@@ -4,11 +4,12 @@ using System.Linq;
 using System.Reflection;
 using DM;
 using HarmonyLib;
+using Landfall.TABS;
 using UnityEngine;
 
 namespace QuasaVex
 {
-    public static class OtherLibrary
+    public static partial class OtherLibrary
     {
         public static object GetField<T>(this T self, string name) where T: class
         {

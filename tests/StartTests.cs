@@ -1,0 +1,71 @@
+using System.IO;
+using System.Linq;
+using BepInEx.Bootstrap;
+using HarmonyLib;
+using Landfall.TABS;
+using Landfall.TABS.UnitEditor;
+using Landfall.TABS.Workshop;
+using QuasaVex;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    // Each plug-in's start, as the chainloader runs it on the game stand-in.
+    [Collection("Game")]
+    public class StartTests
+    {
+        private readonly GameFixture game;
+        public StartTests(GameFixture game) { this.game = game; }
+
+        [Fact]
+        public void MileRix_start_catalogues_the_game_and_puts_dispatchers_on_its_prefabs()
+        {
+            Assert.Equal("MileRix.Loader", Chainloader.Plugins["org.bepinex.plugins.MileRix"].GetType().FullName);
+            Assert.NotNull(GameObject.Find("MileRix").GetComponent<MileRix.Main>());
+
+            var sdic = SLMALoader.SDic;
+            Assert.Equal(15, sdic.Count);
+            Assert.Contains("Club", sdic["weapons"].Keys);
+            Assert.Contains("Tribal_Helmet", sdic["clothes"].Keys);
+            Assert.Contains("Dodge", sdic["moves"].Keys);
+            Assert.Contains("Arrow", sdic["projectiles"].Keys);
+            Assert.Contains("Humanoid", sdic["bases"].Keys);
+            Assert.IsType<UnitBlueprint>(sdic["blueprints"]["UNIT_TRIBAL_CLUB"]);
+            Assert.Contains("Tribal", sdic["factions"].Keys);
+            Assert.Contains("CAMPAIGN_TRIBAL", sdic["campaigns"].Keys);
+            Assert.Contains("Poison", sdic["damageovertimeeffects"].Keys);
+
+            string folder = Path.Combine(game.WorkDir, "史莱姆的粘液");
+            Assert.Equal(23, Directory.GetFiles(folder).Length);
+            Assert.Contains("Club\n1001", File.ReadAllText(Path.Combine(folder, "Weapons.txt")).Replace("\r", ""));
+            Assert.Contains("Arrow\n77", File.ReadAllText(Path.Combine(folder, "Projectiles.txt")).Replace("\r", ""));
+            Assert.Contains("Bow/Reload", File.ReadAllText(Path.Combine(folder, "Sounds.txt")));
+
+            foreach (string kind in new[] { "weapons", "clothes", "moves", "projectiles", "bases" })
+                foreach (GameObject prefab in sdic[kind].Values)
+                    Assert.NotNull(prefab.GetComponent<UnitEditDispatcher>());
+        }
+
+        [Fact]
+        public void QuasaVex_start_patches_merges_keeps_its_loader_and_refreshes()
+        {
+            var prefix = Harmony.GetPatchInfo(AccessTools.Method(typeof(UnitPersonality), "GetColors")).Prefixes.Single();
+            Assert.Equal("JalveviaSlimeLibrary", prefix.owner);
+            Assert.Single(Harmony.GetPatchInfo(AccessTools.Method(typeof(LandfallUnitDatabase), "InitializeDatabase")).Postfixes);
+
+            var loaders = Resources.FindObjectsOfTypeAll<global::SSLoader>();
+            Assert.Equal(2, loaders.Length);
+            Assert.All(loaders, l => Assert.Equal(("Loader", HideFlags.HideAndDontSave, "QuasaVexListUI"), (l.name, l.gameObject.hideFlags, l.UI.name)));
+            Assert.All(loaders, l => Assert.NotNull(l.UI.GetComponent<RectTransform>()));
+            Assert.True(game.Logged("QuickRefresh(" + (WorkshopContentType)5 + ")"));
+
+            var unit = ScriptableObject.CreateInstance<UnitBlueprint>();
+            unit.name = "MergedUnit";
+            HelpLibrary.Units.Add(unit);
+            LandfallUnitDatabase.GetDatabase().InitializeDatabase();
+            Assert.Contains(unit, LandfallUnitDatabase.GetDatabase().Units);
+            Assert.Equal(3, Resources.FindObjectsOfTypeAll<global::SSLoader>().Length);
+        }
+    }
+}
