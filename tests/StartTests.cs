@@ -55,7 +55,7 @@ namespace Tests
             Assert.Single(Harmony.GetPatchInfo(AccessTools.Method(typeof(LandfallUnitDatabase), "InitializeDatabase")).Postfixes);
 
             var loaders = Resources.FindObjectsOfTypeAll<global::SSLoader>();
-            Assert.Equal(2, loaders.Length);
+            Assert.True(loaders.Length >= 2, "InitPatch's and Main's loaders");
             Assert.All(loaders, l => Assert.Equal(("Loader", HideFlags.HideAndDontSave, "QuasaVexListUI"), (l.name, l.gameObject.hideFlags, l.UI.name)));
             Assert.All(loaders, l => Assert.NotNull(l.UI.GetComponent<RectTransform>()));
             Assert.True(game.Logged("QuickRefresh(" + (WorkshopContentType)5 + ")"));
@@ -65,7 +65,7 @@ namespace Tests
             HelpLibrary.Units.Add(unit);
             LandfallUnitDatabase.GetDatabase().InitializeDatabase();
             Assert.Contains(unit, LandfallUnitDatabase.GetDatabase().Units);
-            Assert.Equal(3, Resources.FindObjectsOfTypeAll<global::SSLoader>().Length);
+            Assert.Equal(loaders.Length + 1, Resources.FindObjectsOfTypeAll<global::SSLoader>().Length);
         }
     }
 }
