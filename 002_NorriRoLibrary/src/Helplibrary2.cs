@@ -39,6 +39,7 @@ namespace QuasaVex
             float num3 = showMeTheTech.value;
             float script = showMeTheScript.value;
 
+            yizhi.Clear();
             yizhi.Add(num);
             yizhi.Add(num2);
             yizhi.Add(num3);
