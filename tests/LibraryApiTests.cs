@@ -11,220 +11,222 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-namespace Tests;
-[Collection("Game")]
-public class LibraryApiTests
+namespace Tests
 {
-    private static LandfallUnitDatabase Db => LandfallUnitDatabase.GetDatabase();
-    private static GameObject Get(string kind, string name) => (GameObject)SLMALoader.SDic[kind][name];
-    private static GameObject Clone(string kind, string name) => Object.Instantiate(Get(kind, name));
-
-    public LibraryApiTests(GameFixture game) { }
-
-    [Fact]
-    public void GetColors_is_the_games_when_off_and_one_the_tech_level_allows_when_on()
+    [Collection("Game")]
+    public class LibraryApiTests
     {
-        var palette = Db.colorPalette.Colors;
-        foreach (string name in new[] { "Money", "Time", "Tech", "Script" })
+        private static LandfallUnitDatabase Db => LandfallUnitDatabase.GetDatabase();
+        private static GameObject Get(string kind, string name) => (GameObject)SLMALoader.SDic[kind][name];
+        private static GameObject Clone(string kind, string name) => Object.Instantiate(Get(kind, name));
+
+        public LibraryApiTests(GameFixture game) { }
+
+        [Fact]
+        public void GetColors_is_the_games_when_off_and_one_the_tech_level_allows_when_on()
         {
-            var slider = new GameObject("Slider" + name).AddComponent<Slider>();
-            slider.value = 0.2f;
-            AccessTools.Field(AccessTools.TypeByName("QuasaVex.Help_UnitPersonality"), "showMeThe" + name).SetValue(null, slider);
-        }
-        HelpLibrary.EquipmentColors = new[] { 0, 0, 1, 2 }.Select(n => new EquipmentColor { UploadNumber = n }).ToList();
-        EquipmentColor[] Colors(float tech) => Enumerable.Range(0, 40).Select(_ => new UnitPersonality { enemyTechLevel = { value = tech } }.GetColors()).ToArray();
-        try
-        {
-            foreach (bool? off in new bool?[] { null, false })
+            var palette = Db.colorPalette.Colors;
+            foreach (string name in new[] { "Money", "Time", "Tech", "Script" })
             {
-                HelpLibrary.Settings.AllowEquipments = off;
-                Assert.Same(palette[0], new UnitPersonality().GetColors());
+                var slider = new GameObject("Slider" + name).AddComponent<Slider>();
+                slider.value = 0.2f;
+                AccessTools.Field(AccessTools.TypeByName("QuasaVex.Help_UnitPersonality"), "showMeThe" + name).SetValue(null, slider);
             }
-            HelpLibrary.Settings.AllowEquipments = true;
-            Assert.All(Colors(0f), c => Assert.Same(palette[1], c));
-            var high = Colors(1f);
-            Assert.All(high, c => Assert.Contains(c, palette.GetRange(1, 2)));
-            Assert.Contains(palette[2], high);
+            HelpLibrary.EquipmentColors = new[] { 0, 0, 1, 2 }.Select(n => new EquipmentColor { UploadNumber = n }).ToList();
+            EquipmentColor[] Colors(float tech) => Enumerable.Range(0, 40).Select(_ => new UnitPersonality { enemyTechLevel = { value = tech } }.GetColors()).ToArray();
+            try
+            {
+                foreach (bool? off in new bool?[] { null, false })
+                {
+                    HelpLibrary.Settings.AllowEquipments = off;
+                    Assert.Same(palette[0], new UnitPersonality().GetColors());
+                }
+                HelpLibrary.Settings.AllowEquipments = true;
+                Assert.All(Colors(0f), c => Assert.Same(palette[1], c));
+                var high = Colors(1f);
+                Assert.All(high, c => Assert.Contains(c, palette.GetRange(1, 2)));
+                Assert.Contains(palette[2], high);
+            }
+            finally { HelpLibrary.Settings.AllowEquipments = null; }
         }
-        finally { HelpLibrary.Settings.AllowEquipments = null; }
-    }
 
-    [Fact]
-    public void Other_mods_assets_join_HelpLibrary_once_then_the_database_and_no_data_adds_nothing()
-    {
-        int[] Counts() => typeof(HelpLibrary).GetFields().Select(f => ((IList)f.GetValue(null)).Count).ToArray();
-        var before = Counts();
-        HelpLibrary.ModList.OtherModAssetsData = new List<string> { "", null };
-        new QuasaVexAssetsRead();
-        Assert.Equal(before, Counts());
-        var fs = typeof(LandfallUnitDatabase).GetFields().Where(f => f.FieldType.IsGenericType).ToArray();
-        var mod = ScriptableObject.CreateInstance<LandfallUnitDatabase>();
-        mod.name = "Mod_" + Guid.NewGuid();
-        var items = fs.Select(f =>
+        [Fact]
+        public void Other_mods_assets_join_HelpLibrary_once_then_the_database_and_no_data_adds_nothing()
         {
-            Type t = f.FieldType.GetGenericArguments()[0];
-            object item = t == typeof(GameObject) ? new GameObject("ModItem") : Activator.CreateInstance(t);
-            ((IList)f.GetValue(mod)).Add(item);
-            return item;
-        }).ToArray();
-        IList Help(int i) => (IList)typeof(HelpLibrary).GetField(fs[i].Name).GetValue(null);
-        HelpLibrary.Weapons.Add(mod.Weapons[0]);
-        HelpLibrary.ModList.OtherModAssetsData = new List<string> { "", mod.name };
-        var loaders = Resources.FindObjectsOfTypeAll<SSLoader>();
-        try
-        {
+            int[] Counts() => typeof(HelpLibrary).GetFields().Select(f => ((IList)f.GetValue(null)).Count).ToArray();
+            var before = Counts();
+            HelpLibrary.ModList.OtherModAssetsData = new List<string> { "", null };
             new QuasaVexAssetsRead();
-            new QuasaVexAssetsRead();
-            for (int i = 0; i < fs.Length; i++)
-                Assert.Single(Help(i).Cast<object>(), x => x == items[i]);
-            Db.InitializeDatabase();
-            for (int i = 0; i < fs.Length; i++)
-                Assert.Contains(items[i], ((IList)fs[i].GetValue(Db)).Cast<object>());
+            Assert.Equal(before, Counts());
+            var fs = typeof(LandfallUnitDatabase).GetFields().Where(f => f.FieldType.IsGenericType).ToArray();
+            var mod = ScriptableObject.CreateInstance<LandfallUnitDatabase>();
+            mod.name = "Mod_" + Guid.NewGuid();
+            var items = fs.Select(f =>
+            {
+                Type t = f.FieldType.GetGenericArguments()[0];
+                object item = t == typeof(GameObject) ? new GameObject("ModItem") : Activator.CreateInstance(t);
+                ((IList)f.GetValue(mod)).Add(item);
+                return item;
+            }).ToArray();
+            IList Help(int i) => (IList)typeof(HelpLibrary).GetField(fs[i].Name).GetValue(null);
+            HelpLibrary.Weapons.Add(mod.Weapons[0]);
+            HelpLibrary.ModList.OtherModAssetsData = new List<string> { "", mod.name };
+            var loaders = Resources.FindObjectsOfTypeAll<SSLoader>();
+            try
+            {
+                new QuasaVexAssetsRead();
+                new QuasaVexAssetsRead();
+                for (int i = 0; i < fs.Length; i++)
+                    Assert.Single(Help(i).Cast<object>(), x => x == items[i]);
+                Db.InitializeDatabase();
+                for (int i = 0; i < fs.Length; i++)
+                    Assert.Contains(items[i], ((IList)fs[i].GetValue(Db)).Cast<object>());
+            }
+            finally
+            {
+                HelpLibrary.ModList.OtherModAssetsData = new List<string>();
+                foreach (var l in Resources.FindObjectsOfTypeAll<SSLoader>().Except(loaders)) Object.DestroyImmediate(l.gameObject);
+                for (int i = 0; i < fs.Length; i++)
+                    foreach (IList list in new[] { Help(i), (IList)fs[i].GetValue(Db) })
+                        while (list.Contains(items[i])) list.Remove(items[i]);
+            }
         }
-        finally
+
+        [Fact]
+        public void Unit_set_up_sets_stats_movement_weapons_clothes_moves_and_riders()
         {
-            HelpLibrary.ModList.OtherModAssetsData = new List<string>();
-            foreach (var l in Resources.FindObjectsOfTypeAll<SSLoader>().Except(loaders)) Object.DestroyImmediate(l.gameObject);
-            for (int i = 0; i < fs.Length; i++)
-                foreach (IList list in new[] { Help(i), (IList)fs[i].GetValue(Db) })
-                    while (list.Contains(items[i])) list.Remove(items[i]);
+            var u = ScriptableObject.CreateInstance<UnitBlueprint>();
+            var moves = new[] { typeof(KeepPreferredDistance), typeof(KeepRangedDistance), typeof(NeverStopRunning) };
+            for (int i = 0; i < 3; i++)
+            {
+                u.Init(3f, 2f, 1.5f, 0.5f, 1.2f, "UNIT_SET_UP", (HelpLibrary.MoveType)i);
+                Assert.IsType(moves[i], Assert.Single(u.MovementComponents));
+            }
+            Assert.Equal((3f, 2f, 1.5f, 0.5f, 1.2f, 1.2f, 1.2f, "UNIT_SET_UP"),
+                (u.health, u.massMultiplier, u.movementSpeedMuiltiplier, u.attackSpeedMultiplier, u.sizeMultiplier, u.minSizeRandom, u.maxSizeRandom, u.Entity.Name));
+            GameObject[] props = { Db.CharacterProps[0] }, abilities = { Db.CombatMoves[0] };
+            UnitBlueprint[] riders = { Db.Units[0] };
+            u.SetWeapon(true, Db.Weapons[0], Db.Weapons[1]);
+            u.SetClothes(props);
+            u.SetMoves(abilities);
+            u.SetRiders(riders);
+            Assert.Equal((true, Db.Weapons[0], Db.Weapons[1], props, abilities), (u.holdinigWithTwoHands, u.RightWeapon, u.LeftWeapon, u.m_props, u.objectsToSpawnAsChildren));
+            Assert.Same(riders, AccessTools.Field(typeof(UnitBlueprint), "Riders").GetValue(u));
         }
-    }
 
-    [Fact]
-    public void Unit_set_up_sets_stats_movement_weapons_clothes_moves_and_riders()
-    {
-        var u = ScriptableObject.CreateInstance<UnitBlueprint>();
-        var moves = new[] { typeof(KeepPreferredDistance), typeof(KeepRangedDistance), typeof(NeverStopRunning) };
-        for (int i = 0; i < 3; i++)
+        [Fact]
+        public void Weapon_edits_change_melee_collision_and_range_weapons_and_add_spawns_and_effects()
         {
-            u.Init(3f, 2f, 1.5f, 0.5f, 1.2f, "UNIT_SET_UP", (HelpLibrary.MoveType)i);
-            Assert.IsType(moves[i], Assert.Single(u.MovementComponents));
+            GameObject club = Clone("weapons", "Club"), bow = Clone("weapons", "Bow"), boom = Get("explosions", "Explosion");
+            var poison = Get("effects", "Poison").GetComponent<UnitEffectBase>();
+            club.EditMeleeWeapon(2f, 0.5f);
+            club.EditCollsionWeapon(80f, 300f, 0.4f);
+            club.AddCollsionSpawn(new[] { boom }, 1.5f);
+            club.AddMeleeEffect(new[] { poison });
+            bow.EditRangeWeapon(30f, 200f, 0.7f, 3, 5f);
+            bow.EditRangeWeaponProjectile(boom);
+            var m = club.GetComponent<MeleeWeapon>();
+            Assert.Equal((0.5f, 2f, 0.5f, 0.5f), (m.attackSpeedM, m.curveForce, m.internalCooldown, m.internalCounter));
+            var hit = club.GetComponent<CollisionWeapon>();
+            Assert.Equal((0.4f, 80f, 300f), (hit.cooldown, hit.damage, hit.onImpactForce));
+            var spawn = Assert.Single(club.GetComponents<MeleeWeaponSpawn>());
+            var effect = Assert.Single(club.GetComponents<MeleeWeaponAddEffect>());
+            Assert.Equal((boom, 1.5f, poison, true), (spawn.objectToSpawn, spawn.cd, effect.EffectPrefab, effect.ignoreTeamMates));
+            var r = bow.GetComponent<RangeWeapon>();
+            Assert.Equal((0.7f, 200f, 0.7f, 0.7f, 3, 5f, boom), (r.attackSpeedM, r.force, r.internalCooldown, r.internalCounter, r.numberOfObjects, r.spread, r.ObjectToSpawn));
         }
-        Assert.Equal((3f, 2f, 1.5f, 0.5f, 1.2f, 1.2f, 1.2f, "UNIT_SET_UP"),
-            (u.health, u.massMultiplier, u.movementSpeedMuiltiplier, u.attackSpeedMultiplier, u.sizeMultiplier, u.minSizeRandom, u.maxSizeRandom, u.Entity.Name));
-        GameObject[] props = { Db.CharacterProps[0] }, abilities = { Db.CombatMoves[0] };
-        UnitBlueprint[] riders = { Db.Units[0] };
-        u.SetWeapon(true, Db.Weapons[0], Db.Weapons[1]);
-        u.SetClothes(props);
-        u.SetMoves(abilities);
-        u.SetRiders(riders);
-        Assert.Equal((true, Db.Weapons[0], Db.Weapons[1], props, abilities), (u.holdinigWithTwoHands, u.RightWeapon, u.LeftWeapon, u.m_props, u.objectsToSpawnAsChildren));
-        Assert.Same(riders, AccessTools.Field(typeof(UnitBlueprint), "Riders").GetValue(u));
-    }
 
-    [Fact]
-    public void Weapon_edits_change_melee_collision_and_range_weapons_and_add_spawns_and_effects()
-    {
-        GameObject club = Clone("weapons", "Club"), bow = Clone("weapons", "Bow"), boom = Get("explosions", "Explosion");
-        var poison = Get("effects", "Poison").GetComponent<UnitEffectBase>();
-        club.EditMeleeWeapon(2f, 0.5f);
-        club.EditCollsionWeapon(80f, 300f, 0.4f);
-        club.AddCollsionSpawn(new[] { boom }, 1.5f);
-        club.AddMeleeEffect(new[] { poison });
-        bow.EditRangeWeapon(30f, 200f, 0.7f, 3, 5f);
-        bow.EditRangeWeaponProjectile(boom);
-        var m = club.GetComponent<MeleeWeapon>();
-        Assert.Equal((0.5f, 2f, 0.5f, 0.5f), (m.attackSpeedM, m.curveForce, m.internalCooldown, m.internalCounter));
-        var hit = club.GetComponent<CollisionWeapon>();
-        Assert.Equal((0.4f, 80f, 300f), (hit.cooldown, hit.damage, hit.onImpactForce));
-        var spawn = Assert.Single(club.GetComponents<MeleeWeaponSpawn>());
-        var effect = Assert.Single(club.GetComponents<MeleeWeaponAddEffect>());
-        Assert.Equal((boom, 1.5f, poison, true), (spawn.objectToSpawn, spawn.cd, effect.EffectPrefab, effect.ignoreTeamMates));
-        var r = bow.GetComponent<RangeWeapon>();
-        Assert.Equal((0.7f, 200f, 0.7f, 0.7f, 3, 5f, boom), (r.attackSpeedM, r.force, r.internalCooldown, r.internalCounter, r.numberOfObjects, r.spread, r.ObjectToSpawn));
-    }
-
-    [Fact]
-    public void Projectile_explosion_and_effect_edits_change_their_values()
-    {
-        GameObject arrow = Clone("projectiles", "Arrow"), boom = Clone("explosions", "Explosion"), poison = Clone("effects", "Poison");
-        var hit = arrow.GetComponent<ProjectileHit>();
-        int n = hit.objectsToSpawn.Length;
-        arrow.EditProjectHit(60f, 90f);
-        arrow.AddProjectileSpawn(new[] { boom });
-        boom.EditExplosion(10f, 20f, 4f);
-        poison.EditEffect(3f, 9f);
-        Assert.Equal((60f, 90f, n + 1), (hit.damage, hit.force, hit.objectsToSpawn.Length));
-        Assert.Equal((boom, ObjectToSpawn.SpawnRotation.ParentProjectileDirection), (hit.objectsToSpawn.Last().objectToSpawn, hit.objectsToSpawn.Last().spawnRotation));
-        var e = boom.GetComponent<Explosion>();
-        Assert.Equal((10f, 20f, 4f, false), (e.damage, e.force, e.radius, e.randomForce));
-        var d = poison.GetComponent<DamageOverTimeEffect>();
-        Assert.Equal((3f, 9f), (d.damageMultiplier, d.effectTime));
-    }
-
-    [Fact]
-    public void Edits_leave_an_object_without_their_component_unchanged()
-    {
-        GameObject empty = new GameObject("NoComponents"), boom = Get("explosions", "Explosion");
-        empty.EditMeleeWeapon(2f, 0.5f);
-        empty.EditCollsionWeapon(80f, 300f, 0.4f);
-        empty.AddCollsionSpawn(new[] { boom }, 1.5f);
-        empty.AddMeleeEffect(new UnitEffectBase[1]);
-        empty.EditRangeWeapon(30f, 200f, 0.7f, 3, 5f);
-        empty.EditRangeWeaponProjectile(boom);
-        empty.EditProjectHit(60f, 90f);
-        empty.AddProjectileSpawn(new[] { boom });
-        empty.EditExplosion(10f, 20f, 4f);
-        empty.EditEffect(3f, 9f);
-        Assert.Single(empty.GetComponents<Component>());
-    }
-
-    [Fact]
-    public void TryChangeColor_sets_a_transparent_material_on_renderers_else_on_team_colours()
-    {
-        var h = Clone("clothes", "Tribal_Helmet");
-        h.TryChangeColor(Color.blue);
-        var rend = h.GetComponentInChildren<Renderer>();
-        var mat = rend.materials[0];
-        Assert.Equal(("Standard", Color.blue, 3f, 3000, true), (mat.shader.name, mat.GetColor("_Color"), mat.GetFloat("_Mode"), mat.renderQueue, mat.IsKeywordEnabled("_ALPHABLEND_ON")));
-        Assert.Same(mat, rend.material);
-        Assert.Null(h.GetComponentInChildren<TeamColor>().blueMaterial);
-        var team = new GameObject("TeamColorOnly").AddComponent<TeamColor>();
-        team.gameObject.TryChangeColor(Color.blue);
-        Assert.Same(team.blueMaterial, team.redMaterial);
-        Assert.Equal(Color.blue, team.blueMaterial.GetColor("_Color"));
-    }
-
-    [Fact]
-    public void AddLocalizer_adds_a_phrase_and_leaves_an_existing_key()
-    {
-        string key = "PHRASE_" + Guid.NewGuid();
-        HelpLibrary.AddLocalizer(Localizer.Language.English, key, "Phrase");
-        HelpLibrary.AddLocalizer(Localizer.Language.English, "WEAPON_CLUB", "Stick");
-        Assert.Equal(("Phrase", "Club"), (Localizer.GetSinglePhrase(key), Localizer.GetSinglePhrase("WEAPON_CLUB")));
-    }
-
-    [Fact]
-    public void EditLocal_vector_helpers_and_GetComponentSafe()
-    {
-        Vector3 one = new Vector3(1f, 1f, 1f), turn = new Vector3(0f, 90f, 0f);
-        var go = new GameObject("EditLocal");
-        go.EditLocal(one.AddV3(1f, 1f, 1f), one.AddV3(0f, 1f, 2f), turn);
-        Assert.Equal((new Vector3(2f, 2f, 2f), new Vector3(1f, 2f, 3f), Quaternion.Euler(turn)), (go.transform.localScale, go.transform.localPosition, go.transform.localRotation));
-        Assert.Equal(new Vector2(3f, 5f), new Vector2(1f, 1f).AddV2(2f, 4f));
-        Assert.Equal(Quaternion.Euler(turn), Quaternion.identity.UseV3ToGet(turn));
-        var added = go.GetComponentSafe<MeleeWeapon>();
-        Assert.Same(added, go.GetComponentSafe<MeleeWeapon>());
-    }
-
-    [Fact]
-    public void Database_accessors_read_and_write_the_games_private_fields()
-    {
-        Assert.Same(Db.Weapons[0], HelpLibrary.m_weapons[new DatabaseID(1001)]);
-        foreach (var p in typeof(HelpLibrary).GetProperties().Where(p => p.Name.StartsWith("m_")))
+        [Fact]
+        public void Projectile_explosion_and_effect_edits_change_their_values()
         {
-            object value = p.GetValue(null), copy = value is Array a ? a.Clone() : Activator.CreateInstance(value.GetType(), value);
-            p.SetValue(null, copy);
-            Assert.Same(copy, p.GetValue(null));
+            GameObject arrow = Clone("projectiles", "Arrow"), boom = Clone("explosions", "Explosion"), poison = Clone("effects", "Poison");
+            var hit = arrow.GetComponent<ProjectileHit>();
+            int n = hit.objectsToSpawn.Length;
+            arrow.EditProjectHit(60f, 90f);
+            arrow.AddProjectileSpawn(new[] { boom });
+            boom.EditExplosion(10f, 20f, 4f);
+            poison.EditEffect(3f, 9f);
+            Assert.Equal((60f, 90f, n + 1), (hit.damage, hit.force, hit.objectsToSpawn.Length));
+            Assert.Equal((boom, ObjectToSpawn.SpawnRotation.ParentProjectileDirection), (hit.objectsToSpawn.Last().objectToSpawn, hit.objectsToSpawn.Last().spawnRotation));
+            var e = boom.GetComponent<Explosion>();
+            Assert.Equal((10f, 20f, 4f, false), (e.damage, e.force, e.radius, e.randomForce));
+            var d = poison.GetComponent<DamageOverTimeEffect>();
+            Assert.Equal((3f, 9f), (d.damageMultiplier, d.effectTime));
         }
-        var unit = ScriptableObject.CreateInstance<UnitBlueprint>();
-        var list = HelpLibrary.GetConL<UnitBlueprint>("m_userUnitBlueprints");
-        var lookup = HelpLibrary.GetConD<DatabaseID, UnitBlueprint>("m_userUnitBlueprintLookup");
-        DM.ContentDatabase.Instance().AddUserUnitBlueprint(unit);
-        Assert.Equal((unit, unit), (list.Last(), lookup[unit.Entity.GUID]));
-        (list = list.ToList()).SetConL("m_userUnitBlueprints");
-        (lookup = lookup.ToDictionary()).SetConD("m_userUnitBlueprintLookup");
-        Assert.Equal((list, lookup), (HelpLibrary.GetConL<UnitBlueprint>("m_userUnitBlueprints"), HelpLibrary.GetConD<DatabaseID, UnitBlueprint>("m_userUnitBlueprintLookup")));
+
+        [Fact]
+        public void Edits_leave_an_object_without_their_component_unchanged()
+        {
+            GameObject empty = new GameObject("NoComponents"), boom = Get("explosions", "Explosion");
+            empty.EditMeleeWeapon(2f, 0.5f);
+            empty.EditCollsionWeapon(80f, 300f, 0.4f);
+            empty.AddCollsionSpawn(new[] { boom }, 1.5f);
+            empty.AddMeleeEffect(new UnitEffectBase[1]);
+            empty.EditRangeWeapon(30f, 200f, 0.7f, 3, 5f);
+            empty.EditRangeWeaponProjectile(boom);
+            empty.EditProjectHit(60f, 90f);
+            empty.AddProjectileSpawn(new[] { boom });
+            empty.EditExplosion(10f, 20f, 4f);
+            empty.EditEffect(3f, 9f);
+            Assert.Single(empty.GetComponents<Component>());
+        }
+
+        [Fact]
+        public void TryChangeColor_sets_a_transparent_material_on_renderers_else_on_team_colours()
+        {
+            var h = Clone("clothes", "Tribal_Helmet");
+            h.TryChangeColor(Color.blue);
+            var rend = h.GetComponentInChildren<Renderer>();
+            var mat = rend.materials[0];
+            Assert.Equal(("Standard", Color.blue, 3f, 3000, true), (mat.shader.name, mat.GetColor("_Color"), mat.GetFloat("_Mode"), mat.renderQueue, mat.IsKeywordEnabled("_ALPHABLEND_ON")));
+            Assert.Same(mat, rend.material);
+            Assert.Null(h.GetComponentInChildren<TeamColor>().blueMaterial);
+            var team = new GameObject("TeamColorOnly").AddComponent<TeamColor>();
+            team.gameObject.TryChangeColor(Color.blue);
+            Assert.Same(team.blueMaterial, team.redMaterial);
+            Assert.Equal(Color.blue, team.blueMaterial.GetColor("_Color"));
+        }
+
+        [Fact]
+        public void AddLocalizer_adds_a_phrase_and_leaves_an_existing_key()
+        {
+            string key = "PHRASE_" + Guid.NewGuid();
+            HelpLibrary.AddLocalizer(Localizer.Language.English, key, "Phrase");
+            HelpLibrary.AddLocalizer(Localizer.Language.English, "WEAPON_CLUB", "Stick");
+            Assert.Equal(("Phrase", "Club"), (Localizer.GetSinglePhrase(key), Localizer.GetSinglePhrase("WEAPON_CLUB")));
+        }
+
+        [Fact]
+        public void EditLocal_vector_helpers_and_GetComponentSafe()
+        {
+            Vector3 one = new Vector3(1f, 1f, 1f), turn = new Vector3(0f, 90f, 0f);
+            var go = new GameObject("EditLocal");
+            go.EditLocal(one.AddV3(1f, 1f, 1f), one.AddV3(0f, 1f, 2f), turn);
+            Assert.Equal((new Vector3(2f, 2f, 2f), new Vector3(1f, 2f, 3f), Quaternion.Euler(turn)), (go.transform.localScale, go.transform.localPosition, go.transform.localRotation));
+            Assert.Equal(new Vector2(3f, 5f), new Vector2(1f, 1f).AddV2(2f, 4f));
+            Assert.Equal(Quaternion.Euler(turn), Quaternion.identity.UseV3ToGet(turn));
+            var added = go.GetComponentSafe<MeleeWeapon>();
+            Assert.Same(added, go.GetComponentSafe<MeleeWeapon>());
+        }
+
+        [Fact]
+        public void Database_accessors_read_and_write_the_games_private_fields()
+        {
+            Assert.Same(Db.Weapons[0], HelpLibrary.m_weapons[new DatabaseID(1001)]);
+            foreach (var p in typeof(HelpLibrary).GetProperties().Where(p => p.Name.StartsWith("m_")))
+            {
+                object value = p.GetValue(null), copy = value is Array a ? a.Clone() : Activator.CreateInstance(value.GetType(), value);
+                p.SetValue(null, copy);
+                Assert.Same(copy, p.GetValue(null));
+            }
+            var unit = ScriptableObject.CreateInstance<UnitBlueprint>();
+            var list = HelpLibrary.GetConL<UnitBlueprint>("m_userUnitBlueprints");
+            var lookup = HelpLibrary.GetConD<DatabaseID, UnitBlueprint>("m_userUnitBlueprintLookup");
+            DM.ContentDatabase.Instance().AddUserUnitBlueprint(unit);
+            Assert.Equal((unit, unit), (list.Last(), lookup[unit.Entity.GUID]));
+            (list = list.ToList()).SetConL("m_userUnitBlueprints");
+            (lookup = lookup.ToDictionary()).SetConD("m_userUnitBlueprintLookup");
+            Assert.Equal((list, lookup), (HelpLibrary.GetConL<UnitBlueprint>("m_userUnitBlueprints"), HelpLibrary.GetConD<DatabaseID, UnitBlueprint>("m_userUnitBlueprintLookup")));
+        }
     }
 }
