@@ -26,7 +26,6 @@ namespace UnityEngine
         public void SetFloat(string name, float value) => values[name] = value;
         public float GetFloat(string name) => values.TryGetValue(name, out var v) ? Convert.ToSingle(v) : 0f;
         public void SetInt(string name, int value) => values[name] = value;
-        public int GetInt(string name) => values.TryGetValue(name, out var v) ? Convert.ToInt32(v) : 0;
         public void EnableKeyword(string keyword) => keywords.Add(keyword);
         public bool IsKeywordEnabled(string keyword) => keywords.Contains(keyword);
     }

@@ -70,8 +70,6 @@ namespace UnityEngine
 
         public static void Frames(int count) { for (int i = 0; i < count; i++) Frame(); }
 
-        public static void Seconds(float seconds) => Frames((int)Math.Ceiling(seconds / Time.deltaTime));
-
         private static bool Runs(MonoBehaviour b) => b && b.gameObject.inScene && b.isActiveAndEnabled;
 
         // Finds a method by name as Unity does (private ones too) and calls it; an exception is logged and the loop goes on.

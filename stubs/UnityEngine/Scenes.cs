@@ -29,8 +29,6 @@ namespace UnityEngine.SceneManagement
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
-        public static Scene GetActiveScene() => active;
-
         public static void LoadScene(string sceneName)
         {
             foreach (var root in active.GetRootGameObjects()) Object.Destroy(root);
