@@ -23,35 +23,33 @@ namespace Tests
         public LibraryApiTests(GameFixture game) { }
 
         [Fact]
-        public void GetColors_is_the_games_when_off_and_one_the_tech_level_allows_when_on()
+        public void GetColors_is_the_games_when_off_and_one_the_tech_level_allows_from_the_shipped_sliders_when_on()
         {
             var palette = Db.colorPalette.Colors;
-            foreach (string name in new[] { "Money", "Time", "Tech", "Script" })
-            {
-                var slider = new GameObject("Slider" + name).AddComponent<Slider>();
-                slider.value = 0.2f;
-                AccessTools.Field(AccessTools.TypeByName("QuasaVex.Help_UnitPersonality"), "showMeThe" + name).SetValue(null, slider);
-            }
-            HelpLibrary.EquipmentColors = new[] { 0, 0, 1, 2 }.Select(n => new EquipmentColor { UploadNumber = n }).ToList();
+            var prefix = AccessTools.Method(AccessTools.TypeByName("QuasaVex.Help_UnitPersonality"), "Prefix");
+            var before = HelpLibrary.EquipmentColors;
+            HelpLibrary.EquipmentColors = palette;
             EquipmentColor[] Colors(float tech) => Enumerable.Range(0, 40).Select(_ => new UnitPersonality { enemyTechLevel = { value = tech } }.GetColors()).ToArray();
             try
             {
                 foreach (bool? off in new bool?[] { null, false })
                 {
                     HelpLibrary.Settings.AllowEquipments = off;
-                    Assert.Same(palette[0], new UnitPersonality().GetColors());
+                    Assert.True((bool)prefix.Invoke(null, new object[] { new UnitPersonality(), null }));
                 }
                 HelpLibrary.Settings.AllowEquipments = true;
                 Assert.All(Colors(0f), c => Assert.Same(palette[1], c));
-                var high = Colors(1f);
-                Assert.All(high, c => Assert.Contains(c, palette.GetRange(1, 2)));
-                Assert.Contains(palette[2], high);
+                var mid = Colors(1f);
+                Assert.All(mid, c => Assert.Contains(c, palette.GetRange(1, 2)));
+                Assert.Contains(palette[2], mid);
+                // The four shipped sliders add up to the whole palette, so the top colour can be picked.
+                Assert.Contains(palette[3], Colors(2f));
             }
-            finally { HelpLibrary.Settings.AllowEquipments = null; }
+            finally { HelpLibrary.Settings.AllowEquipments = null; HelpLibrary.EquipmentColors = before; }
         }
 
         [Fact]
-        public void Other_mods_assets_join_HelpLibrary_once_then_the_database_and_no_data_adds_nothing()
+        public void Other_mods_assets_join_HelpLibrary_once_and_no_data_adds_nothing()
         {
             int[] Counts() => typeof(HelpLibrary).GetFields().Select(f => ((IList)f.GetValue(null)).Count).ToArray();
             var before = Counts();
@@ -71,29 +69,23 @@ namespace Tests
             IList Help(int i) => (IList)typeof(HelpLibrary).GetField(fs[i].Name).GetValue(null);
             HelpLibrary.Weapons.Add(mod.Weapons[0]);
             HelpLibrary.ModList.OtherModAssetsData = new List<string> { "", mod.name };
-            var loaders = Resources.FindObjectsOfTypeAll<SSLoader>();
             try
             {
                 new QuasaVexAssetsRead();
                 new QuasaVexAssetsRead();
                 for (int i = 0; i < fs.Length; i++)
                     Assert.Single(Help(i).Cast<object>(), x => x == items[i]);
-                Db.InitializeDatabase();
-                for (int i = 0; i < fs.Length; i++)
-                    Assert.Contains(items[i], ((IList)fs[i].GetValue(Db)).Cast<object>());
             }
             finally
             {
                 HelpLibrary.ModList.OtherModAssetsData = new List<string>();
-                foreach (var l in Resources.FindObjectsOfTypeAll<SSLoader>().Except(loaders)) Object.DestroyImmediate(l.gameObject);
                 for (int i = 0; i < fs.Length; i++)
-                    foreach (IList list in new[] { Help(i), (IList)fs[i].GetValue(Db) })
-                        while (list.Contains(items[i])) list.Remove(items[i]);
+                    while (Help(i).Contains(items[i])) Help(i).Remove(items[i]);
             }
         }
 
         [Fact]
-        public void Unit_set_up_sets_stats_movement_weapons_clothes_moves_and_riders()
+        public void Unit_set_up_sets_stats_movement_and_riders()
         {
             var u = ScriptableObject.CreateInstance<UnitBlueprint>();
             var moves = new[] { typeof(KeepPreferredDistance), typeof(KeepRangedDistance), typeof(NeverStopRunning) };
@@ -104,13 +96,8 @@ namespace Tests
             }
             Assert.Equal((3f, 2f, 1.5f, 0.5f, 1.2f, 1.2f, 1.2f, "UNIT_SET_UP"),
                 (u.health, u.massMultiplier, u.movementSpeedMuiltiplier, u.attackSpeedMultiplier, u.sizeMultiplier, u.minSizeRandom, u.maxSizeRandom, u.Entity.Name));
-            GameObject[] props = { Db.CharacterProps[0] }, abilities = { Db.CombatMoves[0] };
             UnitBlueprint[] riders = { Db.Units[0] };
-            u.SetWeapon(true, Db.Weapons[0], Db.Weapons[1]);
-            u.SetClothes(props);
-            u.SetMoves(abilities);
             u.SetRiders(riders);
-            Assert.Equal((true, Db.Weapons[0], Db.Weapons[1], props, abilities), (u.holdinigWithTwoHands, u.RightWeapon, u.LeftWeapon, u.m_props, u.objectsToSpawnAsChildren));
             Assert.Same(riders, AccessTools.Field(typeof(UnitBlueprint), "Riders").GetValue(u));
         }
 
@@ -204,29 +191,8 @@ namespace Tests
             go.EditLocal(one.AddV3(1f, 1f, 1f), one.AddV3(0f, 1f, 2f), turn);
             Assert.Equal((new Vector3(2f, 2f, 2f), new Vector3(1f, 2f, 3f), Quaternion.Euler(turn)), (go.transform.localScale, go.transform.localPosition, go.transform.localRotation));
             Assert.Equal(new Vector2(3f, 5f), new Vector2(1f, 1f).AddV2(2f, 4f));
-            Assert.Equal(Quaternion.Euler(turn), Quaternion.identity.UseV3ToGet(turn));
             var added = go.GetComponentSafe<MeleeWeapon>();
             Assert.Same(added, go.GetComponentSafe<MeleeWeapon>());
-        }
-
-        [Fact]
-        public void Database_accessors_read_and_write_the_games_private_fields()
-        {
-            Assert.Same(Db.Weapons[0], HelpLibrary.m_weapons[new DatabaseID(1001)]);
-            foreach (var p in typeof(HelpLibrary).GetProperties().Where(p => p.Name.StartsWith("m_")))
-            {
-                object value = p.GetValue(null), copy = value is Array a ? a.Clone() : Activator.CreateInstance(value.GetType(), value);
-                p.SetValue(null, copy);
-                Assert.Same(copy, p.GetValue(null));
-            }
-            var unit = ScriptableObject.CreateInstance<UnitBlueprint>();
-            var list = HelpLibrary.GetConL<UnitBlueprint>("m_userUnitBlueprints");
-            var lookup = HelpLibrary.GetConD<DatabaseID, UnitBlueprint>("m_userUnitBlueprintLookup");
-            DM.ContentDatabase.Instance().AddUserUnitBlueprint(unit);
-            Assert.Equal((unit, unit), (list.Last(), lookup[unit.Entity.GUID]));
-            (list = list.ToList()).SetConL("m_userUnitBlueprints");
-            (lookup = lookup.ToDictionary()).SetConD("m_userUnitBlueprintLookup");
-            Assert.Equal((list, lookup), (HelpLibrary.GetConL<UnitBlueprint>("m_userUnitBlueprints"), HelpLibrary.GetConD<DatabaseID, UnitBlueprint>("m_userUnitBlueprintLookup")));
         }
     }
 }

@@ -27,35 +27,14 @@ namespace Tests
             return GameObject.Find("List");
         }
 
-        private static GameObject Part(GameObject parent, string name, params Type[] components)
-        {
-            var go = new GameObject(name, components.Append(typeof(RectTransform)).ToArray());
-            go.transform.SetParent(parent.transform);
-            return go;
-        }
-
-        // The list's parts as the UI prefab would hold them: the bundle here is a blank placeholder.
-        private static JalveviaListUI WithParts(GameObject window)
-        {
-            var list = window.GetComponent<JalveviaListUI>();
-            var item = new GameObject("Item", typeof(RectTransform), typeof(ItemScript)).MarkAsset();
-            Part(item, "Label", typeof(TextMeshProUGUI));
-            list.itemPrefab = item;
-            list.listBody = Part(window, "Body").transform;
-            list.itemSelector = (RectTransform)Part(window, "Selector").transform;
-            list.infoText = Part(window, "Info", typeof(Text)).GetComponent<Text>();
-            list.scale = new Vector3(1f, 1f, 1f);
-            return list;
-        }
-
         private static GameObject Item(JalveviaListUI list, int index) => list.listBody.GetChild(index).gameObject;
 
         private static void Click(GameObject target) => ExecuteEvents.Execute(target, new PointerEventData(), ExecuteEvents.pointerClickHandler);
 
         [Fact]
-        public void Menu_load_adds_a_Mod_List_button_whose_click_opens_the_list_window()
+        public void Each_menu_load_adds_one_Mod_List_button_whose_click_opens_one_list_window()
         {
-            SceneManager.LoadScene("MainMenu");
+            for (int load = 0; load < 2; load++) SceneManager.LoadScene("MainMenu");
             Transform buttons = GameObject.Find("Quit").transform.parent;
             Assert.Equal(new[] { "Play", "Mod List", "Quit" }, Enumerable.Range(0, buttons.childCount).Select(i => buttons.GetChild(i).name));
             GameObject modList = buttons.GetChild(1).gameObject;
@@ -71,44 +50,27 @@ namespace Tests
             Assert.NotNull(window.GetComponent<JalveviaListUI>());
             Assert.Same(window.GetComponent<RectTransform>(), window.GetComponent<ItemBox>().dragTarget);
             Assert.Equal(RenderMode.WorldSpace, canvas.GetComponent<Canvas>().renderMode);
-            Assert.NotNull(Camera.main);
             Assert.Same(Camera.main, canvas.GetComponent<Canvas>().worldCamera);
-            Object.Destroy(window);
-        }
-
-        [Fact]
-        public void Both_loaders_give_each_menu_load_one_button_and_a_second_click_shows_the_same_window()
-        {
-            Assert.True(Resources.FindObjectsOfTypeAll<global::SSLoader>().Length >= 2);
-            for (int load = 0; load < 2; load++)
-            {
-                SceneManager.LoadScene("MainMenu");
-                Assert.Single(GameObject.Find("Canvas").GetComponentsInChildren<Button>(), b => b.name == "Mod List");
-            }
-            var button = GameObject.Find("Mod List").GetComponent<Button>();
-            button.onClick.Invoke();
-            GameObject window = GameObject.Find("List");
-            button.onClick.Invoke();
-            Transform canvas = GameObject.Find("Canvas").transform;
-            Assert.Single(Enumerable.Range(0, canvas.childCount).Select(canvas.GetChild), t => t.name == "List");
-            Assert.True(window.activeSelf);
+            modList.GetComponent<Button>().onClick.Invoke();
+            Assert.Single(Enumerable.Range(0, canvas.transform.childCount).Select(canvas.transform.GetChild), t => t.name == "List");
             Object.Destroy(window);
         }
 
         [Fact]
         public void Added_cells_are_listed_the_first_is_selected_on_start_a_click_selects_and_a_click_on_the_selected_triggers()
         {
-            JalveviaListUI list = WithParts(OpenModList());
+            JalveviaListUI list = OpenModList().GetComponent<JalveviaListUI>();
             string trigger = "ModListTest_" + Guid.NewGuid().ToString("N");
             list.AddCell("Alpha", "about alpha", trigger + "_A");
             list.AddCell("Beta", "about beta", trigger + "_B");
+            list.AddCell("Delta", "", trigger + "_D");
             PlayerLoop.Frame();
 
             GameObject alpha = Item(list, 0), beta = Item(list, 1);
-            Assert.Equal(2, list.listBody.childCount);
+            Assert.Equal(3, list.listBody.childCount);
             Assert.Equal(("Alpha", "Beta"), (alpha.GetComponentInChildren<TextMeshProUGUI>().text, beta.GetComponentInChildren<TextMeshProUGUI>().text));
             Assert.Equal(("Alpha", "Beta"), (alpha.GetComponent<ItemScript>().data.title, beta.GetComponent<ItemScript>().data.title));
-            Assert.Equal(35f, alpha.transform.localPosition.y - beta.transform.localPosition.y);
+            Assert.Equal((35f, Vector3.one), (alpha.transform.localPosition.y - beta.transform.localPosition.y, beta.transform.localScale));
             Assert.Same(alpha.transform, list.itemSelector.parent);
             Assert.Equal("about alpha", list.infoText.text);
 
@@ -126,18 +88,8 @@ namespace Tests
                 Assert.Same(beta.GetComponent<ItemScript>().data, args[0]);
             }
             finally { BoltHook.Raised -= listen; }
-        }
-
-        [Fact]
-        public void Selecting_an_item_with_empty_info_leaves_the_info_text()
-        {
-            JalveviaListUI list = WithParts(OpenModList());
-            list.AddCell("Gamma", "about gamma", "ModListTest_Gamma");
-            list.AddCell("Delta", "", "ModListTest_Delta");
-            PlayerLoop.Frame();
-            Click(Item(list, 1));
-            Assert.Same(Item(list, 1).transform, list.itemSelector.parent);
-            Assert.Equal("about gamma", list.infoText.text);
+            Click(Item(list, 2));
+            Assert.Equal(("about beta", Item(list, 2).transform), (list.infoText.text, list.itemSelector.parent));
         }
 
         [Fact]
@@ -166,10 +118,8 @@ namespace Tests
             {
                 SceneManager.LoadScene("UnitCreator_GamepadUI");
                 var bases = Object.FindObjectOfType<UnitEditorManager>().UnitBases;
-                var added = bases.Where(b => b.BaseDisplayName == withUnit.name).ToArray();
-                // Every SSLoader (each subscribed to sceneLoaded) appends the base once.
-                Assert.Equal(Resources.FindObjectsOfTypeAll<global::SSLoader>().Length, added.Length);
-                Assert.All(added, b => Assert.Equal((blueprint, blueprint.Entity.SpriteIcon, CharacterItem.UnitBaseRestrictions.None), (b.UnitBaseBlueprint, b.BaseIcon, b.UnitBaseRestriction)));
+                var added = Assert.Single(bases, b => b.BaseDisplayName == withUnit.name);
+                Assert.Equal((blueprint, blueprint.Entity.SpriteIcon, CharacterItem.UnitBaseRestrictions.None), (added.UnitBaseBlueprint, added.BaseIcon, added.UnitBaseRestriction));
                 Assert.DoesNotContain(bases, b => b.BaseDisplayName == bare.name);
                 Assert.Contains(bases, b => b.BaseDisplayName == "Humanoid_0 UnitBases_VB");
             }

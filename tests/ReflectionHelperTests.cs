@@ -90,10 +90,10 @@ namespace Tests
         [Fact]
         public void InvokeMethod_returns_what_the_named_method_returns()
         {
-            var unit = ScriptableObject.CreateInstance<UnitBlueprint>();
-            unit.name = "Invoked";
-            Assert.Equal("Invoked (Landfall.TABS.UnitBlueprint)", OtherLibrary.InvokeMethod(unit, "ToString", new object[0]));
-            Assert.Null(OtherLibrary.InvokeMethod(unit, "NoSuchMethod", new object[0]));
+            UPool pool = UPool.MyPool;
+            GameObject added = pool.AddObject("Invoked", new GameObject("Invoked"));
+            Assert.Same(added, OtherLibrary.InvokeMethod(pool, "GetObject", new object[] { "Invoked" }));
+            Assert.Null(OtherLibrary.InvokeMethod(pool, "NoSuchMethod", new object[0]));
         }
 
         [Fact]

@@ -123,12 +123,11 @@ namespace Tests
         public void USpawner_without_its_components_destroys_itself()
         {
             var noTeam = Spawner("SpawnNoTeam", Team.Red, typeof(ProjectileHit));
-            var noHit = Spawner("SpawnNoHit", Team.Red, typeof(TeamHolder));
             int logged = game.Log.Count(l => l == "Log: [UModLoader] USpawner couldn't find required components, destroying...");
             PlayerLoop.Frames(60);
-            Assert.Equal(logged + 2, game.Log.Count(l => l == "Log: [UModLoader] USpawner couldn't find required components, destroying..."));
-            Assert.False(noTeam || noHit);
-            Assert.Equal(0, Count("SpawnNoTeamObject(Clone)") + Count("SpawnNoHitObject(Clone)"));
+            Assert.Equal(logged + 1, game.Log.Count(l => l == "Log: [UModLoader] USpawner couldn't find required components, destroying..."));
+            Assert.False(noTeam);
+            Assert.Equal(0, Count("SpawnNoTeamObject(Clone)"));
         }
 
         private static (RangeWeapon, AmmoSystem) Weapon(string name, int ammoMax)

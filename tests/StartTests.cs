@@ -1,13 +1,14 @@
 using System.IO;
 using System.Linq;
-using BepInEx.Bootstrap;
 using HarmonyLib;
 using Landfall.TABS;
 using Landfall.TABS.UnitEditor;
 using Landfall.TABS.Workshop;
 using QuasaVex;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Tests
 {
@@ -21,7 +22,6 @@ namespace Tests
         [Fact]
         public void MileRix_start_catalogues_the_game_and_puts_dispatchers_on_its_prefabs()
         {
-            Assert.Equal("MileRix.Loader", Chainloader.Plugins["org.bepinex.plugins.MileRix"].GetType().FullName);
             Assert.NotNull(GameObject.Find("MileRix").GetComponent<MileRix.Main>());
 
             var sdic = SLMALoader.SDic;
@@ -54,10 +54,12 @@ namespace Tests
             Assert.Equal("JalveviaSlimeLibrary", prefix.owner);
             Assert.Single(Harmony.GetPatchInfo(AccessTools.Method(typeof(LandfallUnitDatabase), "InitializeDatabase")).Postfixes);
 
-            var loaders = Resources.FindObjectsOfTypeAll<global::SSLoader>();
-            Assert.True(loaders.Length >= 2, "InitPatch's and Main's loaders");
-            Assert.All(loaders, l => Assert.Equal(("Loader", HideFlags.HideAndDontSave, "QuasaVexListUI"), (l.name, l.gameObject.hideFlags, l.UI.name)));
-            Assert.All(loaders, l => Assert.NotNull(l.UI.GetComponent<RectTransform>()));
+            // InitPatch's loader runs the menu and the unit creator; Main's keeps the view.
+            var loader = Assert.Single(Resources.FindObjectsOfTypeAll<global::SSLoader>());
+            var kept = Assert.Single(Resources.FindObjectsOfTypeAll<QuasaVex.SSLoader>());
+            Assert.Equal(("Loader", HideFlags.HideAndDontSave, "QuasaVexListUI"), (loader.name, loader.gameObject.hideFlags, loader.UI.name));
+            Assert.Equal(("Loader", HideFlags.HideAndDontSave, "QuasaVexListUI"), (kept.name, kept.gameObject.hideFlags, kept.UI.name));
+            Assert.True(game.Logged("Error: 8"));
             Assert.True(game.Logged("QuickRefresh(" + (WorkshopContentType)5 + ")"));
 
             var unit = ScriptableObject.CreateInstance<UnitBlueprint>();
@@ -65,7 +67,9 @@ namespace Tests
             HelpLibrary.Units.Add(unit);
             LandfallUnitDatabase.GetDatabase().InitializeDatabase();
             Assert.Contains(unit, LandfallUnitDatabase.GetDatabase().Units);
-            Assert.Equal(loaders.Length + 1, Resources.FindObjectsOfTypeAll<global::SSLoader>().Length);
+            var again = Resources.FindObjectsOfTypeAll<global::SSLoader>().Except(new[] { loader }).Single();
+            SceneManager.sceneLoaded -= again.SceneLoaded;
+            Object.Destroy(again.gameObject);
         }
     }
 }

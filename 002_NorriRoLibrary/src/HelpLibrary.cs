@@ -52,7 +52,9 @@ namespace QuasaVex
             UnityEngine.GameObject gameObject = new UnityEngine.GameObject();
             gameObject.name = "Loader";
             gameObject.hideFlags = UnityEngine.HideFlags.HideAndDontSave;
-            gameObject.AddComponent<global::SSLoader>().UI = myassetbundle.LoadAllAssets<UnityEngine.GameObject>()[0];
+            gameObject.AddComponent<SSLoader>().UI = myassetbundle.LoadAllAssets<UnityEngine.GameObject>()[0];
+            foreach (var slider in myassetbundle.LoadAllAssets<UnityEngine.GameObject>()[0].GetComponentsInChildren<UnityEngine.UI.Slider>())
+                typeof(Help_UnitPersonality).GetField(slider.name).SetValue(null, slider);
             UnityEngine.Object.DontDestroyOnLoad(gameObject);
             UnityEngine.Debug.LogError(myassetbundle.LoadAllAssets<UnityEngine.GameObject>()[0].transform.childCount);
             yield return new WaitForSecondsRealtime(0.5f);

@@ -37,9 +37,14 @@ public class SSLoader : MonoBehaviour
                         {
                             GameObject gb = Object.Instantiate(UI, new Vector3(), new Quaternion(), gameObject3.transform.parent.parent.parent);
                             gb.name = "List";
-                            gb.AddComponent<JalveviaListUI>();
+                            var list = gb.AddComponent<JalveviaListUI>();
                             var v = gb.AddComponent<ItemBox>();
                             v.dragTarget = gb.GetComponent<RectTransform>();
+                            list.itemPrefab = gb.transform.Find("Item").gameObject;
+                            list.listBody = gb.transform.Find("Body");
+                            list.itemSelector = gb.transform.Find("Selector").GetComponent<RectTransform>();
+                            list.infoText = gb.GetComponentInChildren<Text>();
+                            list.scale = Vector3.one;
                             gb.transform.parent.GetComponent<Canvas>().renderMode = RenderMode.WorldSpace;
                             gb.transform.parent.GetComponent<Canvas>().worldCamera = Camera.main;
                         }

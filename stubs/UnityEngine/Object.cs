@@ -282,6 +282,7 @@ namespace UnityEngine
         public int childCount => children.Count;
         public int GetChildCount() => children.Count;
         public Transform GetChild(int index) => children[index];
+        public Transform Find(string n) => children.FirstOrDefault(c => c.name == n);
         public int GetSiblingIndex() => m_parent ? m_parent.children.IndexOf(this) : 0;
         public void SetSiblingIndex(int index)
         {

@@ -1,8 +1,10 @@
 // Stand-in for the Unity engine's scenes, Resources and asset bundles (UnityEngine.SceneManagement,
-// Resources.FindObjectsOfTypeAll, AssetBundle). A bundle here is UTF-8 text, one asset name a line,
-// each a blank UI GameObject (with a RectTransform) that is an asset, in no scene.
+// Resources.FindObjectsOfTypeAll, AssetBundle). A bundle here is UTF-8 text that carries, as Unity's bundles do,
+// each prefab's hierarchy and components: one UI GameObject (with a RectTransform) a line, indented two spaces a
+// level below its parent, as "name: Full.Component.Type member=value ...". Unindented lines are the assets, in no scene.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -65,9 +67,26 @@ namespace UnityEngine
         public static AssetBundle LoadFromStream(Stream stream)
         {
             var bundle = new AssetBundle();
+            var parents = new List<GameObject>();
             using (var reader = new StreamReader(stream, Encoding.UTF8))
                 for (string line; (line = reader.ReadLine()) != null;)
-                    if (line.Trim().Length > 0) bundle.assets.Add(new GameObject(line.Trim(), typeof(RectTransform)).MarkAsset());
+                {
+                    if (line.Trim().Length == 0) continue;
+                    int depth = (line.Length - line.TrimStart().Length) / 2;
+                    string[] parts = line.Trim().Split(new[] { ':' }, 2);
+                    var go = new GameObject(parts[0].Trim(), typeof(RectTransform)).MarkAsset();
+                    Component component = null;
+                    foreach (string word in parts.Length > 1 ? parts[1].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries) : new string[0])
+                        if (word.Split('=') is var pair && pair.Length == 2)
+                        {
+                            var property = component.GetType().GetProperty(pair[0]);
+                            property.SetValue(component, Convert.ChangeType(pair[1], property.PropertyType, CultureInfo.InvariantCulture));
+                        }
+                        else component = go.AddComponent(AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(word)).First(t => t != null));
+                    parents.RemoveRange(depth, parents.Count - depth);
+                    if (depth == 0) bundle.assets.Add(go); else go.transform.SetParent(parents[depth - 1].transform);
+                    parents.Add(go);
+                }
             return bundle;
         }
 
