@@ -9,7 +9,7 @@ namespace Sirenix.Serialization
 {
     public enum BinaryData { Serization }
 
-    public enum SerializationBackend { Binary, Json, Nodes }
+    public enum SerializationBackend { Binary }
 
     public class SerializationConfig { public bool LogErrors = true; }
 

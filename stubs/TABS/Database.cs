@@ -20,7 +20,6 @@ namespace DM
         private LandfallContentDatabase m_landfallContentDatabase;
         private AssetLoader m_assetLoader;
         private List<UnitBlueprint> m_userUnitBlueprints = new List<UnitBlueprint>();
-        private Dictionary<DatabaseID, UnitBlueprint> m_userUnitBlueprintLookup = new Dictionary<DatabaseID, UnitBlueprint>();
 
         internal ContentDatabase(LandfallContentDatabase content, AssetLoader loader) { m_landfallContentDatabase = content; m_assetLoader = loader; }
 
@@ -31,7 +30,6 @@ namespace DM
         public void AddUserUnitBlueprint(UnitBlueprint unit)
         {
             m_userUnitBlueprints.Add(unit);
-            m_userUnitBlueprintLookup[unit.Entity.GUID] = unit;
         }
     }
 
@@ -130,10 +128,9 @@ namespace Landfall.TABS
         [SerializeField] private DatabaseID m_guid;
         [SerializeField] private string m_name = "";
         [SerializeField] private Sprite m_spriteIcon;
-        [SerializeField] private WorkshopContentType m_contentType;
 
         private DatabaseEntity() { }
-        public DatabaseEntity(WorkshopContentType contentType) { m_contentType = contentType; }
+        public DatabaseEntity(WorkshopContentType contentType) { }
 
         public DatabaseID GUID { get => m_guid; set => m_guid = value; }
         public string Name { get => m_name; set => m_name = value; }
@@ -192,7 +189,6 @@ namespace Landfall.TABS
     public class EquipmentColor
     {
         public string name = "";
-        public Color color;
         public int UploadNumber;
         public override string ToString() => name;
     }
@@ -220,16 +216,14 @@ namespace Landfall.TABS
 
     public static class Localizer
     {
-        public enum Language { English, Chinese, French, German, Japanese, Russian, Spanish }
+        public enum Language { English }
 
         private static Dictionary<Language, Dictionary<string, string>> m_localization =
             Enum.GetValues(typeof(Language)).Cast<Language>().ToDictionary(l => l, l => new Dictionary<string, string>());
 
         static Localizer()
         {
-            m_localization[Language.English]["UNIT_TRIBAL_CLUB"] = "Clubber";
             m_localization[Language.English]["WEAPON_CLUB"] = "Club";
-            m_localization[Language.English]["MAINMENU_QUIT"] = "Quit";
         }
         private static Language m_locale = Language.English;
 
@@ -251,7 +245,7 @@ namespace Landfall.TABS
 
     public class SoundEffectVariations
     {
-        public enum MaterialType { Default, Metal, Wood, Cloth }
+        public enum MaterialType { Metal }
     }
 
     public class SoundPlayer : MonoBehaviour

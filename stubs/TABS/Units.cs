@@ -68,11 +68,11 @@ namespace Landfall.TABS
     }
 
     [Serializable]
-    public class PropItemData { public bool isLeftSide; }
+    public class PropItemData { }
 
     public class CharacterItem : MonoBehaviour, IDatabaseEntity
     {
-        public enum UnitBaseRestrictions { None, Humanoid, Quadruped }
+        public enum UnitBaseRestrictions { None }
 
         [SerializeField] private DatabaseEntity m_entity = new DatabaseEntity(WorkshopContentType.None);
         [SerializeField] private bool m_showInEditor = true;
@@ -133,7 +133,7 @@ namespace Landfall.TABS
     [Serializable]
     public class ObjectToSpawn
     {
-        public enum SpawnRotation { Default, ParentProjectileDirection, Random }
+        public enum SpawnRotation { ParentProjectileDirection }
         public GameObject objectToSpawn;
         public SpawnRotation spawnRotation;
     }

@@ -10,7 +10,7 @@ using System.Reflection;
 namespace UnityEngine
 {
     [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
+    public enum HideFlags { HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
 
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class SerializeField : Attribute { }
@@ -253,7 +253,6 @@ namespace UnityEngine
         public T GetComponent<T>() => owner.GetComponent<T>();
         public T[] GetComponents<T>() => owner.GetComponents<T>();
         public T GetComponentInChildren<T>() => owner.GetComponentInChildren<T>();
-        public T[] GetComponentsInChildren<T>() => owner.GetComponentsInChildren<T>();
         public void SendMessageUpwards(string methodName, object value) => owner.SendMessageUpwards(methodName, value);
 
         internal override void Dispose()
@@ -310,7 +309,6 @@ namespace UnityEngine
     public class Behaviour : Component
     {
         [SerializeField] private bool m_Enabled = true;
-        public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         public bool isActiveAndEnabled => m_Enabled && gameObject.activeInHierarchy;
     }
 

@@ -12,7 +12,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; internal set; } = 0.02f;
-        public static float time { get; internal set; }
         public static float realtimeSinceStartup { get; internal set; }
         public static int frameCount { get; internal set; }
     }
@@ -58,7 +57,6 @@ namespace UnityEngine
         public static void Frame()
         {
             Time.frameCount++;
-            Time.time += Time.deltaTime;
             Time.realtimeSinceStartup += Time.deltaTime;
             var waiting = routines.ToList();
             var behaviours = Object.live.OfType<MonoBehaviour>().Where(Runs).ToList();
@@ -115,7 +113,7 @@ namespace UnityEngine
         private static void End(Coroutine c) { c.done = true; routines.Remove(c); }
     }
 
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Error, Warning, Log, Exception }
 
     public static class Application
     {
