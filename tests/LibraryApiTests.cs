@@ -7,7 +7,6 @@ using Landfall.TABS;
 using Landfall.TABS.AI.Components.Modifiers;
 using QuasaVex;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
