@@ -2,11 +2,13 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using HarmonyLib;
 using Landfall.TABS;
 using Landfall.TABS.AI.Components.Modifiers;
 using QuasaVex;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -22,10 +24,12 @@ namespace Tests
         public LibraryApiTests(GameFixture game) { }
 
         [Fact]
-        public void GetColors_is_the_games_when_off_and_one_the_tech_level_allows_from_the_shipped_sliders_when_on()
+        public void GetColors_is_the_games_when_off_or_nothing_is_allowed_and_one_the_tech_level_allows_from_the_sliders_when_on()
         {
             var palette = Db.colorPalette.Colors;
-            var prefix = AccessTools.Method(AccessTools.TypeByName("QuasaVex.Help_UnitPersonality"), "Prefix");
+            var patch = AccessTools.TypeByName("QuasaVex.Help_UnitPersonality");
+            var prefix = AccessTools.Method(patch, "Prefix");
+            var sliders = new[] { "Money", "Time", "Tech", "Script" }.Select(n => (Slider)AccessTools.Field(patch, "showMeThe" + n).GetValue(null)).ToList();
             var before = HelpLibrary.EquipmentColors;
             HelpLibrary.EquipmentColors = palette;
             EquipmentColor[] Colors(float tech) => Enumerable.Range(0, 40).Select(_ => new UnitPersonality { enemyTechLevel = { value = tech } }.GetColors()).ToArray();
@@ -43,8 +47,23 @@ namespace Tests
                 Assert.Contains(palette[2], mid);
                 // The four shipped sliders add up to the whole palette, so the top colour can be picked.
                 Assert.Contains(palette[3], Colors(2f));
+                // No table, or one shorter than the palette, restricts nothing.
+                foreach (var table in new[] { null, new List<EquipmentColor>() })
+                {
+                    HelpLibrary.EquipmentColors = table;
+                    var picks = Task.Run(() => Colors(0f));
+                    Assert.True(picks.Wait(5000));
+                    Assert.All(picks.Result, c => Assert.Contains(c, palette.GetRange(1, 3)));
+                }
+                // A tech level below every colour gets the game's own pick.
+                HelpLibrary.EquipmentColors = palette.Select(_ => new EquipmentColor { UploadNumber = 1 }).ToList();
+                Assert.All(Colors(0f), c => Assert.Same(palette[0], c));
+                // Sliders that add up past the palette still pick inside it.
+                HelpLibrary.EquipmentColors = palette;
+                sliders.ForEach(s => s.value = 1f);
+                Assert.All(Colors(2f), c => Assert.Contains(c, palette.GetRange(1, 3)));
             }
-            finally { HelpLibrary.Settings.AllowEquipments = null; HelpLibrary.EquipmentColors = before; }
+            finally { HelpLibrary.Settings.AllowEquipments = null; HelpLibrary.EquipmentColors = before; sliders.ForEach(s => s.value = 0.25f); }
         }
 
         [Fact]
@@ -148,6 +167,9 @@ namespace Tests
             empty.EditCollsionWeapon(80f, 300f, 0.4f);
             empty.AddCollsionSpawn(new[] { boom }, 1.5f);
             empty.AddMeleeEffect(new UnitEffectBase[1]);
+            var melee = new GameObject("MeleeOnly").AddComponent<MeleeWeapon>();
+            melee.gameObject.AddMeleeEffect(new UnitEffectBase[1]);
+            Assert.Null(melee.GetComponent<MeleeWeaponAddEffect>());
             empty.EditRangeWeapon(30f, 200f, 0.7f, 3, 5f);
             empty.EditRangeWeaponProjectile(boom);
             empty.EditProjectHit(60f, 90f);

@@ -93,9 +93,13 @@ namespace Tests
         }
 
         [Fact]
-        public void Dragging_the_window_moves_it_by_the_delta()
+        public void A_window_with_no_cells_starts_with_nothing_selected_and_dragging_moves_it_by_the_delta()
         {
             GameObject window = OpenModList();
+            var list = window.GetComponent<JalveviaListUI>();
+            list.infoText.text = "stale";
+            PlayerLoop.Frame();
+            Assert.Equal(("", window.transform), (list.infoText.text, list.itemSelector.parent));
             var rect = window.GetComponent<RectTransform>();
             rect.anchoredPosition = new Vector2(10f, 20f);
             ExecuteEvents.Execute(window, new PointerEventData { delta = new Vector2(3f, -4f) }, ExecuteEvents.dragHandler);

@@ -25,7 +25,7 @@ namespace Tests
         }
 
         [Fact]
-        public void CopyField_copies_by_name_and_stops_at_a_missing_name()
+        public void CopyField_copies_by_name_and_skips_a_missing_name()
         {
             var from = new GameObject("CopyFrom").AddComponent<MeleeWeapon>();
             from.maxRange = 9f;
@@ -40,8 +40,8 @@ namespace Tests
 
             ReflectionExtensions.CopyField(slma, new[] { "NoSuchField", "maxRange" }, from);
             OtherLibrary.CopyField(quasa, new[] { "NoSuchField", "maxRange" }, from);
-            Assert.Equal(2f, slma.maxRange);
-            Assert.Equal(2f, quasa.maxRange);
+            Assert.Equal(9f, slma.maxRange);
+            Assert.Equal(9f, quasa.maxRange);
         }
 
         [Fact]
@@ -88,12 +88,14 @@ namespace Tests
         }
 
         [Fact]
-        public void InvokeMethod_returns_what_the_named_method_returns()
+        public void InvokeMethod_calls_the_named_method_and_returns_what_it_returns()
         {
             UPool pool = UPool.MyPool;
             GameObject added = pool.AddObject("Invoked", new GameObject("Invoked"));
             Assert.Same(added, OtherLibrary.InvokeMethod(pool, "GetObject", new object[] { "Invoked" }));
             Assert.Null(OtherLibrary.InvokeMethod(pool, "NoSuchMethod", new object[0]));
+            Assert.Null(OtherLibrary.InvokeMethod(pool, "RemoveObject", new object[] { "Invoked" }));
+            Assert.Null(pool.GetObject("Invoked"));
         }
 
         [Fact]

@@ -141,12 +141,14 @@ namespace Tests
         }
 
         [Fact]
-        public void 材料替换者_sets_each_renderers_TeamColor_and_adds_it_where_the_root_has_none()
+        public void 材料替换者_sets_each_renderers_TeamColor_skips_one_without_and_adds_it_where_the_root_has_none()
         {
             Material blue = Cat<Material>("materials", "M_Team_Blue"), red = Cat<Material>("materials", "M_Team_Red");
             GameObject helmet = Object.Instantiate(Cat<GameObject>("clothes", "Tribal_Helmet"));
             helmet.AddComponent<TeamColor>();
+            new GameObject("Bare", typeof(Renderer)).transform.SetParent(helmet.transform);
             SLMATool.材料替换者(helmet, blue, red);
+            Assert.Null(helmet.transform.Find("Bare").GetComponent<TeamColor>());
             TeamColor mesh = Assert.Single(helmet.transform.GetChild(0).GetComponents<TeamColor>());
             Assert.Equal((blue, red), (mesh.blueMaterial, mesh.redMaterial));
             Object.Destroy(helmet);

@@ -32,7 +32,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Dispatcher_calls_each_callback_with_what_was_spawned()
+        public void Dispatcher_calls_each_callback_with_what_was_spawned_and_skips_one_left_unset()
         {
             var blueprint = UnityEngine.Object.Instantiate((UnitBlueprint)SLMALoader.SDic["blueprints"]["UNIT_TRIBAL_CLUB"]);
             blueprint.RightWeapon = (GameObject)SLMALoader.SDic["weapons"]["Bow"];
@@ -72,6 +72,11 @@ namespace Tests
                 UnitEditDispatcher.EditClothes = null;
                 UnitEditDispatcher.EditProjectiles = null;
             }
+            // With no callbacks set, as with MileRix alone, a spawn logs no error.
+            int errors = game.Log.Count(line => line.StartsWith("Exception"));
+            blueprint.Spawn(Vector3.zero, Quaternion.identity, Team.Red, 0f).Single().GetComponentInChildren<RangeWeapon>().Shoot();
+            PlayerLoop.Frame();
+            Assert.Equal(errors, game.Log.Count(line => line.StartsWith("Exception")));
         }
 
         private static USpawner Spawner(string name, Team team, params Type[] components)

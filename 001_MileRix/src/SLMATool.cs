@@ -55,7 +55,7 @@ public class SLMATool
         Dictionary<DatabaseID, Faction> dic = ContentDatabase.Instance().LandfallContentDatabase.GetField<LandfallContentDatabase>("m_factions") as Dictionary<DatabaseID, Faction>;
         dic.Add(fact.Entity.GUID, fact);
         ContentDatabase.Instance().LandfallContentDatabase.SetField<LandfallContentDatabase>("m_factions", dic);
-        SLMADic.Add(name, fact);
+        SLMADic[name] = fact;
         return fact;
     }
 
@@ -116,7 +116,7 @@ public class SLMATool
                     faction.Units = array.ToArray();
                 }
             }
-            SLMADic.Add(name, unitBlueprint);
+            SLMADic[name] = unitBlueprint;
             return unitBlueprint;
         }
     }
@@ -136,6 +136,7 @@ public class SLMATool
             Renderer[] array = root.gameObject.GetComponentsInChildren<Renderer>();
             foreach (Renderer r in array)
             {
+                if (!r.GetComponent<TeamColor>()) continue;
                 r.GetComponent<TeamColor>().redMaterial = red;
                 r.GetComponent<TeamColor>().blueMaterial = blue;
             }
@@ -188,7 +189,7 @@ public class SLMATool
         SetFlagsChildren(target.transform, HideFlags.HideAndDontSave);
         target.name = name;
 
-        SLMADic.Add(name, target);
+        SLMADic[name] = target;
 
         组("CombatMoves").Add(target);
         return target;
@@ -203,7 +204,7 @@ public class SLMATool
         SetFlagsChildren(unitEffect.transform, HideFlags.HideAndDontSave);
         unitEffect.name = name;
 
-        SLMADic.Add(name, unitEffect);
+        SLMADic[name] = unitEffect;
 
         return unitEffect;
     }
@@ -220,7 +221,7 @@ public class SLMATool
         if (gameObject2.GetComponentInChildren<GooglyEye>())
         {
             UnityEngine.Object.DestroyImmediate(gameObject2.GetComponentInChildren<GooglyEye>().gameObject);
-            UnityEngine.Object.DestroyImmediate(gameObject2.GetComponentInChildren<GooglyEye>().gameObject);
+            if (gameObject2.GetComponentInChildren<GooglyEye>()) UnityEngine.Object.DestroyImmediate(gameObject2.GetComponentInChildren<GooglyEye>().gameObject);
         }
         HighlightingSystem.Highlighter hl = gameObject2.GetComponentInChildren<HighlightingSystem.Highlighter>();
         if (hl != null)
@@ -244,7 +245,7 @@ public class SLMATool
         gameObject2.GetComponent<WeaponItem>().Entity.GUID = DatabaseID.NewID();
         组("Weapons").Add(gameObject2);
 
-        SLMADic.Add(name, gameObject2);
+        SLMADic[name] = gameObject2;
         return gameObject2;
     }
 
@@ -283,7 +284,7 @@ public class SLMATool
         vs.Entity.GUID = DatabaseID.NewID();
         OfCampaigns.Add(vs);
         vs.Entity.Name = name;
-        SLMADic.Add(name, vs);
+        SLMADic[name] = vs;
         return vs;
     }
 
@@ -294,7 +295,7 @@ public class SLMATool
         vs.Entity.GUID = DatabaseID.NewID();
         list.Add(vs);
         vs.Entity.Name = name;
-        SLMADic.Add(name, vs);
+        SLMADic[name] = vs;
         return vs;
     }
     public static GameObject CreateClothing(string name, GameObject clothingToClone)
@@ -309,7 +310,7 @@ public class SLMATool
         List<GameObject> CP = 组("CharacterProps");
         CP.Add(vs);
         vs.name = name;
-        SLMADic.Add(name, vs);
+        SLMADic[name] = vs;
         return vs;
     }
 
@@ -320,7 +321,7 @@ public class SLMATool
         vs.Entity.GUID = DatabaseID.NewID();
         OfCampaigns.Add(vs);
         vs.Entity.Name = name;
-        SLMADic.Add(name, vs);
+        SLMADic[name] = vs;
         return vs;
     }
     public static void UnitRiders(UnitBlueprint unit, UnitBlueprint[] units)

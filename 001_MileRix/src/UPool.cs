@@ -94,7 +94,7 @@ namespace SLMA
                         HelpLibrary.m_projectiles = super;
                     }
                 }
-                dic.Add(name, thisobj);
+                dic[name] = thisobj;
             }
             Debug.Log(thisobj.name);
             return thisobj;

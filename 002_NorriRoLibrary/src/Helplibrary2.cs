@@ -48,26 +48,27 @@ namespace QuasaVex
 
             float num4 = yizhi.Sum() / 1;
 
-            int maxColorValue = (int)((LandfallUnitDatabase.GetDatabase().colorPalette.Colors.Count * num4 * 1.2f));
+            int maxColorValue = Math.Min((int)((LandfallUnitDatabase.GetDatabase().colorPalette.Colors.Count * num4 * 1.2f)), LandfallUnitDatabase.GetDatabase().colorPalette.Colors.Count);
             int getColor = (int)UnityEngine.Random.Range(1f, maxColorValue);
             while (getColor >= 0 && getColor < LandfallUnitDatabase.GetDatabase().colorPalette.Colors.Count)
             {
                 if (LandfallUnitDatabase.GetDatabase().colorPalette.Colors[getColor] != null)
                 {
                     bool canUseEquipmentColors = true;
-                    if (HelpLibrary.EquipmentColors != null)
+                    if (HelpLibrary.EquipmentColors != null && getColor < HelpLibrary.EquipmentColors.Count)
                     {
                         if (__instance.enemyTechLevel.value < HelpLibrary.EquipmentColors[getColor].UploadNumber)
                         {
                             canUseEquipmentColors = false;
                             getColor--;
+                            continue;
                         }
-                        EquipmentColor equipmentcolor = LandfallUnitDatabase.GetDatabase().colorPalette.Colors[getColor];
-                        __result = equipmentcolor;
-                        if (canUseEquipmentColors == true)
-                        {
-                            break;
-                        }
+                    }
+                    EquipmentColor equipmentcolor = LandfallUnitDatabase.GetDatabase().colorPalette.Colors[getColor];
+                    __result = equipmentcolor;
+                    if (canUseEquipmentColors == true)
+                    {
+                        break;
                     }
                 }
                 else
@@ -75,7 +76,7 @@ namespace QuasaVex
                     getColor--;
                 }
             }
-            return false;
+            return __result == null;
         }
     }
 }

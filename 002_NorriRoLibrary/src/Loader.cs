@@ -41,13 +41,13 @@ public class Loader : MonoBehaviour
                             gameObject3.GetComponent<Button>().onClick.RemoveAllListeners();
                             gameObject3.GetComponent<Button>().onClick.AddListener(() =>
                             {
-                                if (GameObject.Find("List"))
+                                if (gameObject3.transform.parent.parent.parent.Find("List"))
                                 {
-                                    GameObject.Find("List").SetActive(true);
+                                    gameObject3.transform.parent.parent.parent.Find("List").gameObject.SetActive(true);
                                 }
                                 else
                                 {
-                                    GameObject _object = Instantiate(UI, new Vector3(), new Quaternion(),
+                                    GameObject _object = Instantiate(UI, new Vector3(), Quaternion.identity,
                                         gameObject3.transform.parent.parent.parent);
                                     _object.name = "List";
                                     _object.AddComponent<JalveviaListUI>();

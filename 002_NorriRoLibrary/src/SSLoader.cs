@@ -31,11 +31,11 @@ public class SSLoader : MonoBehaviour
                     gameObject3.GetComponent<UnityEngine.UI.Button>().onClick.RemoveAllListeners();
                     gameObject3.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() =>
                     {
-                        if (GameObject.Find("List"))
-                            GameObject.Find("List").SetActive(true);
+                        if (gameObject3.transform.parent.parent.parent.Find("List"))
+                            gameObject3.transform.parent.parent.parent.Find("List").gameObject.SetActive(true);
                         else
                         {
-                            GameObject gb = Object.Instantiate(UI, new Vector3(), new Quaternion(), gameObject3.transform.parent.parent.parent);
+                            GameObject gb = Object.Instantiate(UI, new Vector3(), Quaternion.identity, gameObject3.transform.parent.parent.parent);
                             gb.name = "List";
                             var list = gb.AddComponent<JalveviaListUI>();
                             var v = gb.AddComponent<ItemBox>();

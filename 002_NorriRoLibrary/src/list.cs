@@ -47,7 +47,7 @@ namespace QuasaVex
 		private void Start()
 		{
             Debug.Log("A1");
-            this.SetItemData(this.targetList[0]);
+            this.SetItemData(this.targetList.Count > 0 ? this.targetList[0] : null);
             Debug.Log("A");
 		}
 

@@ -173,7 +173,7 @@ namespace SLMA
                 if (fi == null)
                 {
                     Debug.Log("[UModLoader] Couldn't CopyField : a field named '" + name + "' wasn't found");
-                    return self;
+                    continue;
                 }
                 else
                 {

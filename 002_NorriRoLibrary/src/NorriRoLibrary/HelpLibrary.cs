@@ -246,7 +246,7 @@ namespace QuasaVex
 
         public static void AddMeleeEffect(this GameObject gameObject, UnitEffectBase[] effects)
         {
-            if (!gameObject.GetComponentInChildren<MeleeWeapon>()) return;
+            if (!gameObject.GetComponentInChildren<CollisionWeapon>()) return;
             var proj = gameObject.GetComponentInChildren<CollisionWeapon>();
             foreach (var effect in effects)
             {

@@ -106,7 +106,7 @@ namespace QuasaVex
                 if (field == null)
                 {
                     Debug.Log("[NorriRoLibrary] Couldn't CopyField : a field named '" + name + "' wasn't found");
-                    return self;
+                    continue;
                 }
                 try
                 {
@@ -156,7 +156,7 @@ namespace QuasaVex
         {
             MethodInfo methodInfo = AccessTools.Method(typeof(T), name);
             object returnValue = null;
-            if (methodInfo != null && methodInfo.ReturnType != typeof(void)) returnValue = methodInfo.Invoke(self, parameters);
+            if (methodInfo != null) returnValue = methodInfo.Invoke(self, parameters);
             return returnValue;
         }
     }
