@@ -24,7 +24,7 @@ namespace Tests
         public LibraryApiTests(GameFixture game) { }
 
         [Fact]
-        public void GetColors_is_the_games_when_off_or_nothing_is_allowed_and_one_the_tech_level_allows_from_the_sliders_when_on()
+        public async Task GetColors_is_the_games_when_off_or_nothing_is_allowed_and_one_the_tech_level_allows_from_the_sliders_when_on()
         {
             var palette = Db.colorPalette.Colors;
             var patch = AccessTools.TypeByName("QuasaVex.Help_UnitPersonality");
@@ -52,8 +52,8 @@ namespace Tests
                 {
                     HelpLibrary.EquipmentColors = table;
                     var picks = Task.Run(() => Colors(0f));
-                    Assert.True(picks.Wait(5000));
-                    Assert.All(picks.Result, c => Assert.Contains(c, palette.GetRange(1, 3)));
+                    Assert.Same(picks, await Task.WhenAny(picks, Task.Delay(5000)));
+                    Assert.All(await picks, c => Assert.Contains(c, palette.GetRange(1, 3)));
                 }
                 // A tech level below every colour gets the game's own pick.
                 HelpLibrary.EquipmentColors = palette.Select(_ => new EquipmentColor { UploadNumber = 1 }).ToList();
