@@ -61,13 +61,12 @@ namespace QuasaVex
                         {
                             canUseEquipmentColors = false;
                             getColor--;
-                            continue;
                         }
                     }
-                    EquipmentColor equipmentcolor = LandfallUnitDatabase.GetDatabase().colorPalette.Colors[getColor];
-                    __result = equipmentcolor;
                     if (canUseEquipmentColors == true)
                     {
+                        EquipmentColor equipmentcolor = LandfallUnitDatabase.GetDatabase().colorPalette.Colors[getColor];
+                        __result = equipmentcolor;
                         break;
                     }
                 }
