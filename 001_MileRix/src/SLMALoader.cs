@@ -206,11 +206,7 @@ public class SLMALoader : MonoBehaviour
     }
     public static object GetSDicByIndex(string masterkey, int index)
     {
-        var item = dicts[masterkey].Values.ToList()[index];
-        if (item != null) 
-            return item;
-        else
-            return null;
+        return dicts[masterkey].Values.ToList()[index];
     }
     public static LandfallUnitDatabase db
     {
@@ -670,8 +666,6 @@ public class AmmoSystem : MonoBehaviour
             {
                 soundPlayer.PlaySoundEffect(soundRefReload, 1f, transform.position, SoundEffectVariations.MaterialType.Metal, null, 1f);
             }
-            soundPlayer = null;
         }
-        yield break;
     }
 }

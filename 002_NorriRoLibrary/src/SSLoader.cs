@@ -13,7 +13,7 @@ public class SSLoader : MonoBehaviour
 {
     public GameObject UI;
 
-    public SSLoader() => SceneManager.sceneLoaded += new UnityEngine.Events.UnityAction<Scene, LoadSceneMode>(SceneLoaded);
+    public SSLoader() => SceneManager.sceneLoaded += SceneLoaded;
 
     public void SceneLoaded(Scene scene, LoadSceneMode loadSceneMode)
     {

@@ -12,7 +12,7 @@ namespace SLMA
     public class UPool
     {//ObjectPool
     	private GameObject daddy;
-    	public GameObject Pooler {get{return daddy ?? null;} }
+    	public GameObject Pooler {get{return daddy;} }
         private Dictionary<string, GameObject> dic = new Dictionary<string, GameObject>();
         private UPool()
         {

@@ -46,7 +46,7 @@ namespace QuasaVex
             yizhi.Add(script);
             yizhi.Sort();
 
-            float num4 = yizhi.Sum() / 1;
+            float num4 = yizhi.Sum();
 
             int maxColorValue = Math.Min((int)((LandfallUnitDatabase.GetDatabase().colorPalette.Colors.Count * num4 * 1.2f)), LandfallUnitDatabase.GetDatabase().colorPalette.Colors.Count);
             int getColor = (int)UnityEngine.Random.Range(1f, maxColorValue);
@@ -63,7 +63,7 @@ namespace QuasaVex
                             getColor--;
                         }
                     }
-                    if (canUseEquipmentColors == true)
+                    if (canUseEquipmentColors)
                     {
                         EquipmentColor equipmentcolor = LandfallUnitDatabase.GetDatabase().colorPalette.Colors[getColor];
                         __result = equipmentcolor;

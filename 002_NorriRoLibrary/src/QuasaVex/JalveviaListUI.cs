@@ -53,11 +53,9 @@ namespace QuasaVex
 
 		private void Item_OnClickCallback(ItemData data)
 		{
-			bool flag = this.selectedItem == data;
-			if (flag)
+			if (this.selectedItem == data)
 			{
-				bool flag2 = data != null;
-				if (flag2)
+				if (data != null)
 				{
 					data.trigger.Execute(null, data, null);
 				}
@@ -70,8 +68,7 @@ namespace QuasaVex
 
 		private void SetItemData(ItemData data)
 		{
-			bool flag = data == null;
-			if (flag)
+			if (data == null)
 			{
 				this.ClearSelectedItem();
 			}
@@ -80,8 +77,7 @@ namespace QuasaVex
 				this.selectedItem = data;
 				this.itemSelector.SetParent(data.listItem.transform);
 				this.itemSelector.anchoredPosition = Vector2.zero;
-				bool flag2 = data.info != "";
-				if (flag2)
+				if (data.info != "")
 				{
 					this.infoText.text = data.info;
 				}

@@ -22,11 +22,7 @@ namespace QuasaVex
             FieldInfo field = target.GetType().GetField(fieldName, BindingFlags.Instance | BindingFlags.SetField | BindingFlags.GetField | BindingFlags.NonPublic | BindingFlags.Public);
             if (field != null)
             {
-                bool flag2 = field != null;
-                if (flag2)
-                {
-                    field.SetValue(target, value);
-                }
+                field.SetValue(target, value);
             }
             else
             {
@@ -42,11 +38,7 @@ namespace QuasaVex
             FieldInfo field = target.GetType().GetField(fieldName, BindingFlags.Instance | BindingFlags.SetField | BindingFlags.GetField | BindingFlags.NonPublic | BindingFlags.Public);
             if (field != null)
             {
-                bool flag2 = field != null;
-                if (flag2)
-                {
-                    field.SetValue(target, value);
-                }
+                field.SetValue(target, value);
             }
             else
             {

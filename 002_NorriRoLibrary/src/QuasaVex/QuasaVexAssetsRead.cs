@@ -34,7 +34,7 @@ namespace QuasaVex
                             break;
                         }
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
                         this.llieraty = null;
                     }
@@ -49,108 +49,104 @@ namespace QuasaVex
                     weaponData.Owner = null;
                     DataModule dataModule = (DataModule)binaryDataReader.ReadDataModuleUnity(weaponData, typeof(LandfallUnitDatabase), null, this.llieraty, BinaryData.Serization, null);
                     LandfallUnitDatabase component = dataModule.Context.Blueprints as LandfallUnitDatabase;
-
+                    foreach (UnitBlueprint item in component.Units)
                     {
-                        foreach (UnitBlueprint item in component.Units)
+                        if (!HelpLibrary.Units.Contains(item))
                         {
-                            if (!HelpLibrary.Units.Contains(item))
-                            {
-                                HelpLibrary.Units = new List<UnitBlueprint>(HelpLibrary.Units.Append(item));
-                            }
+                            HelpLibrary.Units = new List<UnitBlueprint>(HelpLibrary.Units.Append(item));
                         }
-                        foreach (UnitBlueprintData item in HelpLibrary.Units)
+                    }
+                    foreach (UnitBlueprintData item in HelpLibrary.Units)
+                    {
+                        UnityEngine.Debug.Log(item.name);
+                    }
+                    foreach (Landfall.TABS.Workshop.TABSCampaignLevelAsset campaignLevel in component.CampaignLevels)
+                    {
+                        if (!HelpLibrary.CampaignLevels.Contains(campaignLevel))
                         {
-                            UnityEngine.Debug.Log(item.name);
-                        }
-                        foreach (Landfall.TABS.Workshop.TABSCampaignLevelAsset campaignLevel in component.CampaignLevels)
+                            HelpLibrary.CampaignLevels = new List<Landfall.TABS.Workshop.TABSCampaignLevelAsset>(HelpLibrary.CampaignLevels.Append(campaignLevel));
+                        }    
+                    }
+                    foreach (Landfall.TABS.Workshop.TABSCampaignAsset campaign in component.Campaigns)
+                    {
+                        if (!HelpLibrary.Campaigns.Contains(campaign))
                         {
-                            if (!HelpLibrary.CampaignLevels.Contains(campaignLevel))
-                            {
-                                HelpLibrary.CampaignLevels = new List<Landfall.TABS.Workshop.TABSCampaignLevelAsset>(HelpLibrary.CampaignLevels.Append(campaignLevel));
-                            }    
-                        }
-                        foreach (Landfall.TABS.Workshop.TABSCampaignAsset campaign in component.Campaigns)
+                            HelpLibrary.Campaigns = new List<Landfall.TABS.Workshop.TABSCampaignAsset>(HelpLibrary.Campaigns.Append(campaign));
+                        }         
+                    }
+                    foreach (GameObject characterProp in component.CharacterProps)
+                    {
+                        if (!HelpLibrary.CharacterProps.Contains(characterProp))
                         {
-                            if (!HelpLibrary.Campaigns.Contains(campaign))
-                            {
-                                HelpLibrary.Campaigns = new List<Landfall.TABS.Workshop.TABSCampaignAsset>(HelpLibrary.Campaigns.Append(campaign));
-                            }         
-                        }
-                        foreach (GameObject characterProp in component.CharacterProps)
+                            HelpLibrary.CharacterProps = new List<GameObject>(HelpLibrary.CharacterProps.Append(characterProp));
+                        }  
+                    }
+                    foreach (GameObject combatMove in component.CombatMoves)
+                    {
+                        if (!HelpLibrary.CombatMoves.Contains(combatMove))
                         {
-                            if (!HelpLibrary.CharacterProps.Contains(characterProp))
-                            {
-                                HelpLibrary.CharacterProps = new List<GameObject>(HelpLibrary.CharacterProps.Append(characterProp));
-                            }  
-                        }
-                        foreach (GameObject combatMove in component.CombatMoves)
+                            HelpLibrary.CombatMoves = new List<GameObject>(HelpLibrary.CombatMoves.Append(combatMove));
+                        }  
+                    }
+                    foreach (FactionIcon factionIcon in component.FactionIcons)
+                    {
+                        if (!HelpLibrary.FactionIcons.Contains(factionIcon))
                         {
-                            if (!HelpLibrary.CombatMoves.Contains(combatMove))
-                            {
-                                HelpLibrary.CombatMoves = new List<GameObject>(HelpLibrary.CombatMoves.Append(combatMove));
-                            }  
-                        }
-                        foreach (FactionIcon factionIcon in component.FactionIcons)
+                            HelpLibrary.FactionIcons = new List<FactionIcon>(HelpLibrary.FactionIcons.Append(factionIcon));
+                        }  
+                    }
+                    foreach (Faction faction in component.Factions)
+                    {
+                        if (!HelpLibrary.Factions.Contains(faction))
                         {
-                            if (!HelpLibrary.FactionIcons.Contains(factionIcon))
-                            {
-                                HelpLibrary.FactionIcons = new List<FactionIcon>(HelpLibrary.FactionIcons.Append(factionIcon));
-                            }  
-                        }
-                        foreach (Faction faction in component.Factions)
+                            HelpLibrary.Factions = new List<Faction>(HelpLibrary.Factions.Append(faction));
+                        }   
+                    }
+                    foreach (MapAsset map in component.Maps)
+                    {
+                        if (!HelpLibrary.Maps.Contains(map))
                         {
-                            if (!HelpLibrary.Factions.Contains(faction))
-                            {
-                                HelpLibrary.Factions = new List<Faction>(HelpLibrary.Factions.Append(faction));
-                            }   
-                        }
-                        foreach (MapAsset map in component.Maps)
+                            HelpLibrary.Maps = new List<MapAsset>(HelpLibrary.Maps.Append(map));
+                        }   
+                    }
+                    foreach (GameObject projectile in component.Projectiles)
+                    {
+                        if (!HelpLibrary.Projectiles.Contains(projectile))
                         {
-                            if (!HelpLibrary.Maps.Contains(map))
-                            {
-                                HelpLibrary.Maps = new List<MapAsset>(HelpLibrary.Maps.Append(map));
-                            }   
-                        }
-                        foreach (GameObject projectile in component.Projectiles)
+                            HelpLibrary.Projectiles = new List<GameObject>(HelpLibrary.Projectiles.Append(projectile));
+                        }   
+                    }
+                    foreach (TurningData turningData in component.TurningDatas)
+                    {
+                        if (!HelpLibrary.TurningDatas.Contains(turningData))
                         {
-                            if (!HelpLibrary.Projectiles.Contains(projectile))
-                            {
-                                HelpLibrary.Projectiles = new List<GameObject>(HelpLibrary.Projectiles.Append(projectile));
-                            }   
-                        }
-                        foreach (TurningData turningData in component.TurningDatas)
-                        {
-                            if (!HelpLibrary.TurningDatas.Contains(turningData))
-                            {
-                                HelpLibrary.TurningDatas = new List<TurningData>(HelpLibrary.TurningDatas.Append(turningData));
-                            }   
-                        }
+                            HelpLibrary.TurningDatas = new List<TurningData>(HelpLibrary.TurningDatas.Append(turningData));
+                        }   
+                    }
 
-                        foreach (GameObject unitBase in component.UnitBases)
+                    foreach (GameObject unitBase in component.UnitBases)
+                    {
+                        if (!HelpLibrary.UnitBases.Contains(unitBase))
                         {
-                            if (!HelpLibrary.UnitBases.Contains(unitBase))
-                            {
-                                HelpLibrary.UnitBases = new List<GameObject>(HelpLibrary.UnitBases.Append(unitBase));
-                            }  
-                        }
-                        foreach (VoiceBundle voiceBundle in component.VoiceBundles)
+                            HelpLibrary.UnitBases = new List<GameObject>(HelpLibrary.UnitBases.Append(unitBase));
+                        }  
+                    }
+                    foreach (VoiceBundle voiceBundle in component.VoiceBundles)
+                    {
+                        if (!HelpLibrary.VoiceBundles.Contains(voiceBundle))
                         {
-                            if (!HelpLibrary.VoiceBundles.Contains(voiceBundle))
-                            {
-                                HelpLibrary.VoiceBundles = new List<VoiceBundle>(HelpLibrary.VoiceBundles.Append(voiceBundle));
-                            }  
-                        }
-                        foreach (GameObject weapon in component.Weapons)
+                            HelpLibrary.VoiceBundles = new List<VoiceBundle>(HelpLibrary.VoiceBundles.Append(voiceBundle));
+                        }  
+                    }
+                    foreach (GameObject weapon in component.Weapons)
+                    {
+                        if (!HelpLibrary.Weapons.Contains(weapon))
                         {
-                            if (!HelpLibrary.Weapons.Contains(weapon))
-                            {
-                                HelpLibrary.Weapons = new List<GameObject>(HelpLibrary.Weapons.Append(weapon));
-                            }   
-                        }
+                            HelpLibrary.Weapons = new List<GameObject>(HelpLibrary.Weapons.Append(weapon));
+                        }   
                     }
                 }
             }
-            return;
         }
 
         public string llieraty;

@@ -20,11 +20,9 @@ namespace QuasaVex
         public GameObject UI;
         private void Item_OnClickCallback(ItemData data)
         {
-            bool flag = this.selectedItem == data;
-            if (flag)
+            if (this.selectedItem == data)
             {
-                bool flag2 = data != null;
-                if (flag2)
+                if (data != null)
                 {
                     data.trigger.Execute(null, data, null);
                 }
@@ -37,8 +35,7 @@ namespace QuasaVex
 
         void SetItemData(ItemData data)
         {
-            bool flag = data == null;
-            if (flag)
+            if (data == null)
             {
                 this.ClearSelectedItem();
             }
@@ -47,8 +44,7 @@ namespace QuasaVex
                 this.selectedItem = data;
                 this.itemSelector.SetParent(data.listItem.transform);
                 this.itemSelector.anchoredPosition = Vector2.zero;
-                bool flag2 = data.info != "";
-                if (flag2)
+                if (data.info != "")
                 {
                     this.infoText.text = data.info;
                 }
