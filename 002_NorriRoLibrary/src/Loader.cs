@@ -24,35 +24,35 @@ public class Loader : MonoBehaviour
         {
             if (GameObject.Find("Mod List") == null)
             {
-                var ui = GameObject.Find("Canvas");
-                if (ui != null)
+                var canvas = GameObject.Find("Canvas");
+                if (canvas != null)
                 {
-                    var quit = ui.GetComponentsInChildren<Button>();
-                    foreach (var VARIABLE in quit)
+                    var buttons = canvas.GetComponentsInChildren<Button>();
+                    foreach (var button in buttons)
                     {
-                        if (VARIABLE.gameObject.name == "Quit")
+                        if (button.gameObject.name == "Quit")
                         {
-                            var gameObject3 = Instantiate(VARIABLE.gameObject);
-                            gameObject3.name = "Mod List";
-                            gameObject3.transform.parent = VARIABLE.transform.parent;
-                            gameObject3.transform.SetSiblingIndex(VARIABLE.transform.GetSiblingIndex());
-                            var text3 = gameObject3.transform.GetChild(0).GetComponent<TMPro.TextMeshProUGUI>();
-                            text3.GetComponent<LocalizeText>().LocaleID = "Mod List";
-                            gameObject3.GetComponent<Button>().onClick.RemoveAllListeners();
-                            gameObject3.GetComponent<Button>().onClick.AddListener(() =>
+                            var modListButton = Instantiate(button.gameObject);
+                            modListButton.name = "Mod List";
+                            modListButton.transform.parent = button.transform.parent;
+                            modListButton.transform.SetSiblingIndex(button.transform.GetSiblingIndex());
+                            var label = modListButton.transform.GetChild(0).GetComponent<TMPro.TextMeshProUGUI>();
+                            label.GetComponent<LocalizeText>().LocaleID = "Mod List";
+                            modListButton.GetComponent<Button>().onClick.RemoveAllListeners();
+                            modListButton.GetComponent<Button>().onClick.AddListener(() =>
                             {
-                                if (gameObject3.transform.parent.parent.parent.Find("List"))
+                                if (modListButton.transform.parent.parent.parent.Find("List"))
                                 {
-                                    gameObject3.transform.parent.parent.parent.Find("List").gameObject.SetActive(true);
+                                    modListButton.transform.parent.parent.parent.Find("List").gameObject.SetActive(true);
                                 }
                                 else
                                 {
-                                    GameObject _object = Instantiate(UI, new Vector3(), Quaternion.identity,
-                                        gameObject3.transform.parent.parent.parent);
-                                    _object.name = "List";
-                                    _object.AddComponent<JalveviaListUI>();
-                                    _object.AddComponent<ItemBox>().dragTarget = _object.GetComponent<RectTransform>();
-                                    Component parent = _object.transform.parent;
+                                    GameObject window = Instantiate(UI, new Vector3(), Quaternion.identity,
+                                        modListButton.transform.parent.parent.parent);
+                                    window.name = "List";
+                                    window.AddComponent<JalveviaListUI>();
+                                    window.AddComponent<ItemBox>().dragTarget = window.GetComponent<RectTransform>();
+                                    Component parent = window.transform.parent;
                                     parent.GetComponent<Canvas>().renderMode = RenderMode.ScreenSpaceCamera;
                                     parent.GetComponent<Canvas>().worldCamera = Camera.main;
                                 }
@@ -60,8 +60,8 @@ public class Loader : MonoBehaviour
 
 
                             });
-                            text3.text = "Mod List";
-                            text3.color = Color.blue;
+                            label.text = "Mod List";
+                            label.color = Color.blue;
                             return;
                         }
                     }
@@ -72,20 +72,20 @@ public class Loader : MonoBehaviour
 
         if (scene.name == "UnitCreator_GamepadUI")
         {
-            UnitEditorManager component = scene.GetRootGameObjects().ToList().Find(x => x.GetComponent<UnitEditorManager>() != null).GetComponent<UnitEditorManager>();
-            Debug.LogWarning(component);
-            foreach (var UNITBASE in QuasaVex.HelpLibrary.UnitBases)
+            UnitEditorManager unitEditorManager = scene.GetRootGameObjects().ToList().Find(x => x.GetComponent<UnitEditorManager>() != null).GetComponent<UnitEditorManager>();
+            Debug.LogWarning(unitEditorManager);
+            foreach (var unitBase in QuasaVex.HelpLibrary.UnitBases)
             {
-                if (UNITBASE.GetComponentInChildren<Unit>() && UNITBASE.GetComponentInChildren<Unit>().unitBlueprint != null)
+                if (unitBase.GetComponentInChildren<Unit>() && unitBase.GetComponentInChildren<Unit>().unitBlueprint != null)
                 {
-                    Debug.Log("Add Unit:" + UNITBASE.name +"successfully");
-                    component.UnitBases = new List<UnitEditorManager.UnitBaseWrapper>(component.UnitBases)
+                    Debug.Log("Add Unit:" + unitBase.name +"successfully");
+                    unitEditorManager.UnitBases = new List<UnitEditorManager.UnitBaseWrapper>(unitEditorManager.UnitBases)
                     {
                         new UnitEditorManager.UnitBaseWrapper
                         {
-                            BaseDisplayName = UNITBASE.name,
-                            UnitBaseBlueprint = UNITBASE.GetComponentInChildren<Unit>().unitBlueprint,
-                            BaseIcon = UNITBASE.GetComponentInChildren<Unit>().unitBlueprint.Entity.SpriteIcon,
+                            BaseDisplayName = unitBase.name,
+                            UnitBaseBlueprint = unitBase.GetComponentInChildren<Unit>().unitBlueprint,
+                            BaseIcon = unitBase.GetComponentInChildren<Unit>().unitBlueprint.Entity.SpriteIcon,
                             UnitBaseRestriction = default,
                         }
                     }.ToArray();
@@ -97,7 +97,7 @@ public class Loader : MonoBehaviour
 
     private void YUI()
     {
-        GameObject _object = Instantiate(UI, new Vector3(), new Quaternion(), new GameObject().transform);
+        GameObject window = Instantiate(UI, new Vector3(), new Quaternion(), new GameObject().transform);
     }
     
     private void List()
@@ -108,9 +108,9 @@ public class Loader : MonoBehaviour
         }
         else
         {
-            GameObject _object = Instantiate(UI, new Vector3(), new Quaternion(), new GameObject().transform);
-            _object.name = "List";
-            _object.AddComponent<JalveviaListUI>();
+            GameObject window = Instantiate(UI, new Vector3(), new Quaternion(), new GameObject().transform);
+            window.name = "List";
+            window.AddComponent<JalveviaListUI>();
         }
         
     }

@@ -17,40 +17,40 @@ public class SSLoader : MonoBehaviour
 
     public void SceneLoaded(Scene scene, LoadSceneMode loadSceneMode)
     {
-        if (scene.name.ToLower().Contains("menu") && GameObject.Find("Mod List") is null && GameObject.Find("Canvas") is GameObject gbj)
+        if (scene.name.ToLower().Contains("menu") && GameObject.Find("Mod List") is null && GameObject.Find("Canvas") is GameObject canvas)
         {
-            foreach (var UIButton in gbj.GetComponentsInChildren<Button>())
-                if (UIButton.gameObject.name == "Quit")
+            foreach (var button in canvas.GetComponentsInChildren<Button>())
+                if (button.gameObject.name == "Quit")
                 {
-                    var gameObject3 = Object.Instantiate(UIButton.gameObject);
-                    gameObject3.name = "Mod List";
-                    gameObject3.transform.parent = UIButton.transform.parent;
-                    gameObject3.transform.SetSiblingIndex(UIButton.transform.GetSiblingIndex());
-                    TMPro.TextMeshProUGUI tMPro = gameObject3.transform.GetChild(0).GetComponent<TMPro.TextMeshProUGUI>();
-                    tMPro.GetComponent<LocalizeText>().LocaleID = "Mod List";
-                    gameObject3.GetComponent<UnityEngine.UI.Button>().onClick.RemoveAllListeners();
-                    gameObject3.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() =>
+                    var modListButton = Object.Instantiate(button.gameObject);
+                    modListButton.name = "Mod List";
+                    modListButton.transform.parent = button.transform.parent;
+                    modListButton.transform.SetSiblingIndex(button.transform.GetSiblingIndex());
+                    TMPro.TextMeshProUGUI label = modListButton.transform.GetChild(0).GetComponent<TMPro.TextMeshProUGUI>();
+                    label.GetComponent<LocalizeText>().LocaleID = "Mod List";
+                    modListButton.GetComponent<UnityEngine.UI.Button>().onClick.RemoveAllListeners();
+                    modListButton.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() =>
                     {
-                        if (gameObject3.transform.parent.parent.parent.Find("List"))
-                            gameObject3.transform.parent.parent.parent.Find("List").gameObject.SetActive(true);
+                        if (modListButton.transform.parent.parent.parent.Find("List"))
+                            modListButton.transform.parent.parent.parent.Find("List").gameObject.SetActive(true);
                         else
                         {
-                            GameObject gb = Object.Instantiate(UI, new Vector3(), Quaternion.identity, gameObject3.transform.parent.parent.parent);
-                            gb.name = "List";
-                            var list = gb.AddComponent<JalveviaListUI>();
-                            var v = gb.AddComponent<ItemBox>();
-                            v.dragTarget = gb.GetComponent<RectTransform>();
-                            list.itemPrefab = gb.transform.Find("Item").gameObject;
-                            list.listBody = gb.transform.Find("Body");
-                            list.itemSelector = gb.transform.Find("Selector").GetComponent<RectTransform>();
-                            list.infoText = gb.GetComponentInChildren<Text>();
+                            GameObject window = Object.Instantiate(UI, new Vector3(), Quaternion.identity, modListButton.transform.parent.parent.parent);
+                            window.name = "List";
+                            var list = window.AddComponent<JalveviaListUI>();
+                            var itemBox = window.AddComponent<ItemBox>();
+                            itemBox.dragTarget = window.GetComponent<RectTransform>();
+                            list.itemPrefab = window.transform.Find("Item").gameObject;
+                            list.listBody = window.transform.Find("Body");
+                            list.itemSelector = window.transform.Find("Selector").GetComponent<RectTransform>();
+                            list.infoText = window.GetComponentInChildren<Text>();
                             list.scale = Vector3.one;
-                            gb.transform.parent.GetComponent<Canvas>().renderMode = RenderMode.WorldSpace;
-                            gb.transform.parent.GetComponent<Canvas>().worldCamera = Camera.main;
+                            window.transform.parent.GetComponent<Canvas>().renderMode = RenderMode.WorldSpace;
+                            window.transform.parent.GetComponent<Canvas>().worldCamera = Camera.main;
                         }
                     });
-                    tMPro.text = "Mod List";
-                    tMPro.color = Color.blue;
+                    label.text = "Mod List";
+                    label.color = Color.blue;
                     return;
                 }
         }
@@ -59,11 +59,11 @@ public class SSLoader : MonoBehaviour
             var unitEditorManager = scene.GetRootGameObjects().ToList().Find(x => x.GetComponent<UnitEditorManager>()).GetComponent<UnitEditorManager>();
             Debug.LogWarning(unitEditorManager);
 
-            foreach (var obj in HelpLibrary.UnitBases)
-                if (obj.GetComponentInChildren<Unit>() && obj.GetComponentInChildren<Unit>().unitBlueprint != null)
+            foreach (var unitBase in HelpLibrary.UnitBases)
+                if (unitBase.GetComponentInChildren<Unit>() && unitBase.GetComponentInChildren<Unit>().unitBlueprint != null)
                 {
-                    Debug.Log("Add Unit:"+obj.name + "successfully");
-                    unitEditorManager.UnitBases = new List<UnitEditorManager.UnitBaseWrapper>(unitEditorManager.UnitBases) { new UnitEditorManager.UnitBaseWrapper() { BaseDisplayName = obj.name, UnitBaseBlueprint = obj.GetComponentInChildren<Unit>().unitBlueprint, BaseIcon = obj.GetComponentInChildren<Unit>().unitBlueprint.Entity.SpriteIcon, UnitBaseRestriction = Landfall.TABS.CharacterItem.UnitBaseRestrictions.None} }.ToArray();
+                    Debug.Log("Add Unit:"+unitBase.name + "successfully");
+                    unitEditorManager.UnitBases = new List<UnitEditorManager.UnitBaseWrapper>(unitEditorManager.UnitBases) { new UnitEditorManager.UnitBaseWrapper() { BaseDisplayName = unitBase.name, UnitBaseBlueprint = unitBase.GetComponentInChildren<Unit>().unitBlueprint, BaseIcon = unitBase.GetComponentInChildren<Unit>().unitBlueprint.Entity.SpriteIcon, UnitBaseRestriction = Landfall.TABS.CharacterItem.UnitBaseRestrictions.None} }.ToArray();
                 }
         }
     }

@@ -235,10 +235,10 @@ namespace QuasaVex
         public static void AddCollsionSpawn(this GameObject gameObject, GameObject[] explosion, float cd)
         {
             if (!gameObject.GetComponentInChildren<CollisionWeapon>()) return;
-            var proj = gameObject.GetComponentInChildren<CollisionWeapon>();
+            var weapon = gameObject.GetComponentInChildren<CollisionWeapon>();
             foreach (var exp in explosion)
             {
-                var comp = proj.gameObject.AddComponent<MeleeWeaponSpawn>();
+                var comp = weapon.gameObject.AddComponent<MeleeWeaponSpawn>();
                 comp.objectToSpawn = exp;
                 comp.cd = cd;
             }
@@ -247,10 +247,10 @@ namespace QuasaVex
         public static void AddMeleeEffect(this GameObject gameObject, UnitEffectBase[] effects)
         {
             if (!gameObject.GetComponentInChildren<CollisionWeapon>()) return;
-            var proj = gameObject.GetComponentInChildren<CollisionWeapon>();
+            var weapon = gameObject.GetComponentInChildren<CollisionWeapon>();
             foreach (var effect in effects)
             {
-                var comp = proj.gameObject.AddComponent<MeleeWeaponAddEffect>();
+                var comp = weapon.gameObject.AddComponent<MeleeWeaponAddEffect>();
                 comp.EffectPrefab = effect;
                 comp.ignoreTeamMates = true;
             }

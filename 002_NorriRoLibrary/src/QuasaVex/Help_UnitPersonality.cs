@@ -15,7 +15,7 @@ namespace QuasaVex
         public static bool campaign = false;
         public static int currentdifficulty = 1;
         public static List<Text> texts = new List<Text>();
-        public static List<float> yizhi = new List<float>();
+        public static List<float> sliderValues = new List<float>();
         public static Slider showMeTheMoney;
         public static Slider showMeTheTime;
         public static Slider showMeTheTech;
@@ -30,25 +30,25 @@ namespace QuasaVex
             {
                 texts = new List<Text>();
             }
-            if (yizhi == null)
+            if (sliderValues == null)
             {
-                yizhi = new List<float>();
+                sliderValues = new List<float>();
             }
-            float num = showMeTheMoney.value;
-            float num2 = showMeTheTime.value;
-            float num3 = showMeTheTech.value;
+            float money = showMeTheMoney.value;
+            float time = showMeTheTime.value;
+            float tech = showMeTheTech.value;
             float script = showMeTheScript.value;
 
-            yizhi.Clear();
-            yizhi.Add(num);
-            yizhi.Add(num2);
-            yizhi.Add(num3);
-            yizhi.Add(script);
-            yizhi.Sort();
+            sliderValues.Clear();
+            sliderValues.Add(money);
+            sliderValues.Add(time);
+            sliderValues.Add(tech);
+            sliderValues.Add(script);
+            sliderValues.Sort();
 
-            float num4 = yizhi.Sum();
+            float sliderSum = sliderValues.Sum();
 
-            int maxColorValue = Math.Min((int)((LandfallUnitDatabase.GetDatabase().colorPalette.Colors.Count * num4 * 1.2f)), LandfallUnitDatabase.GetDatabase().colorPalette.Colors.Count);
+            int maxColorValue = Math.Min((int)((LandfallUnitDatabase.GetDatabase().colorPalette.Colors.Count * sliderSum * 1.2f)), LandfallUnitDatabase.GetDatabase().colorPalette.Colors.Count);
             int getColor = (int)UnityEngine.Random.Range(1f, maxColorValue);
             while (getColor >= 0 && getColor < LandfallUnitDatabase.GetDatabase().colorPalette.Colors.Count)
             {

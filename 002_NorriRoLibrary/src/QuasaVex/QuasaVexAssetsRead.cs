@@ -48,8 +48,8 @@ namespace QuasaVex
                     WeaponData weaponData = ScriptableObject.CreateInstance<WeaponData>();
                     weaponData.Owner = null;
                     DataModule dataModule = (DataModule)binaryDataReader.ReadDataModuleUnity(weaponData, typeof(LandfallUnitDatabase), null, this.llieraty, BinaryData.Serization, null);
-                    LandfallUnitDatabase component = dataModule.Context.Blueprints as LandfallUnitDatabase;
-                    foreach (UnitBlueprint item in component.Units)
+                    LandfallUnitDatabase database = dataModule.Context.Blueprints as LandfallUnitDatabase;
+                    foreach (UnitBlueprint item in database.Units)
                     {
                         if (!HelpLibrary.Units.Contains(item))
                         {
@@ -60,63 +60,63 @@ namespace QuasaVex
                     {
                         UnityEngine.Debug.Log(item.name);
                     }
-                    foreach (Landfall.TABS.Workshop.TABSCampaignLevelAsset campaignLevel in component.CampaignLevels)
+                    foreach (Landfall.TABS.Workshop.TABSCampaignLevelAsset campaignLevel in database.CampaignLevels)
                     {
                         if (!HelpLibrary.CampaignLevels.Contains(campaignLevel))
                         {
                             HelpLibrary.CampaignLevels = new List<Landfall.TABS.Workshop.TABSCampaignLevelAsset>(HelpLibrary.CampaignLevels.Append(campaignLevel));
                         }    
                     }
-                    foreach (Landfall.TABS.Workshop.TABSCampaignAsset campaign in component.Campaigns)
+                    foreach (Landfall.TABS.Workshop.TABSCampaignAsset campaign in database.Campaigns)
                     {
                         if (!HelpLibrary.Campaigns.Contains(campaign))
                         {
                             HelpLibrary.Campaigns = new List<Landfall.TABS.Workshop.TABSCampaignAsset>(HelpLibrary.Campaigns.Append(campaign));
                         }         
                     }
-                    foreach (GameObject characterProp in component.CharacterProps)
+                    foreach (GameObject characterProp in database.CharacterProps)
                     {
                         if (!HelpLibrary.CharacterProps.Contains(characterProp))
                         {
                             HelpLibrary.CharacterProps = new List<GameObject>(HelpLibrary.CharacterProps.Append(characterProp));
                         }  
                     }
-                    foreach (GameObject combatMove in component.CombatMoves)
+                    foreach (GameObject combatMove in database.CombatMoves)
                     {
                         if (!HelpLibrary.CombatMoves.Contains(combatMove))
                         {
                             HelpLibrary.CombatMoves = new List<GameObject>(HelpLibrary.CombatMoves.Append(combatMove));
                         }  
                     }
-                    foreach (FactionIcon factionIcon in component.FactionIcons)
+                    foreach (FactionIcon factionIcon in database.FactionIcons)
                     {
                         if (!HelpLibrary.FactionIcons.Contains(factionIcon))
                         {
                             HelpLibrary.FactionIcons = new List<FactionIcon>(HelpLibrary.FactionIcons.Append(factionIcon));
                         }  
                     }
-                    foreach (Faction faction in component.Factions)
+                    foreach (Faction faction in database.Factions)
                     {
                         if (!HelpLibrary.Factions.Contains(faction))
                         {
                             HelpLibrary.Factions = new List<Faction>(HelpLibrary.Factions.Append(faction));
                         }   
                     }
-                    foreach (MapAsset map in component.Maps)
+                    foreach (MapAsset map in database.Maps)
                     {
                         if (!HelpLibrary.Maps.Contains(map))
                         {
                             HelpLibrary.Maps = new List<MapAsset>(HelpLibrary.Maps.Append(map));
                         }   
                     }
-                    foreach (GameObject projectile in component.Projectiles)
+                    foreach (GameObject projectile in database.Projectiles)
                     {
                         if (!HelpLibrary.Projectiles.Contains(projectile))
                         {
                             HelpLibrary.Projectiles = new List<GameObject>(HelpLibrary.Projectiles.Append(projectile));
                         }   
                     }
-                    foreach (TurningData turningData in component.TurningDatas)
+                    foreach (TurningData turningData in database.TurningDatas)
                     {
                         if (!HelpLibrary.TurningDatas.Contains(turningData))
                         {
@@ -124,21 +124,21 @@ namespace QuasaVex
                         }   
                     }
 
-                    foreach (GameObject unitBase in component.UnitBases)
+                    foreach (GameObject unitBase in database.UnitBases)
                     {
                         if (!HelpLibrary.UnitBases.Contains(unitBase))
                         {
                             HelpLibrary.UnitBases = new List<GameObject>(HelpLibrary.UnitBases.Append(unitBase));
                         }  
                     }
-                    foreach (VoiceBundle voiceBundle in component.VoiceBundles)
+                    foreach (VoiceBundle voiceBundle in database.VoiceBundles)
                     {
                         if (!HelpLibrary.VoiceBundles.Contains(voiceBundle))
                         {
                             HelpLibrary.VoiceBundles = new List<VoiceBundle>(HelpLibrary.VoiceBundles.Append(voiceBundle));
                         }  
                     }
-                    foreach (GameObject weapon in component.Weapons)
+                    foreach (GameObject weapon in database.Weapons)
                     {
                         if (!HelpLibrary.Weapons.Contains(weapon))
                         {
