@@ -22,7 +22,7 @@ namespace QuasaVex
         public static Slider showMeTheScript;
         private static bool Prefix(UnitPersonality __instance, ref EquipmentColor __result)
         {
-            if (((campaign == false? false:campaign == true? Campaign.current.settings.allowClothing:false) ==false?HelpLibrary.Settings.AllowEquipments == null? true:HelpLibrary.Settings.AllowEquipments == false:false ))
+            if (!(campaign && Campaign.current.settings.allowClothing) && HelpLibrary.Settings.AllowEquipments != true)
             {
                 return true;
             }
