@@ -15,9 +15,9 @@ namespace MileRix
         void Awake()
         {
             UnityEngine.Debug.Log("SLMA core");
-            GameObject GOMA = new GameObject("MileRix");
-            DontDestroyOnLoad(GOMA);
-            GOMA.AddComponent<Main>();
+            GameObject mileRixObject = new GameObject("MileRix");
+            DontDestroyOnLoad(mileRixObject);
+            mileRixObject.AddComponent<Main>();
         }
     }
     [BepInPlugin("org.bepinex.plugins.MileRix", "MileRix", "1.0.0")]

@@ -214,22 +214,22 @@ public class SLMATool
         GameObject gameObject = new GameObject();
         gameObject.SetActive(false);
         SetFlagsChildren(gameObject.transform, HideFlags.HideAndDontSave);
-        GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>((GameObject)SLMALoader.SDic["bases"][unitBaseNameToClone]);
-        gameObject2.transform.SetParent(gameObject.transform);
-        SetFlagsChildren(gameObject2.transform, HideFlags.HideAndDontSave);
-        gameObject2.GetComponent<Unit>().Entity.GUID = DatabaseID.NewID();
-        if (gameObject2.GetComponentInChildren<GooglyEye>())
+        GameObject clone = UnityEngine.Object.Instantiate<GameObject>((GameObject)SLMALoader.SDic["bases"][unitBaseNameToClone]);
+        clone.transform.SetParent(gameObject.transform);
+        SetFlagsChildren(clone.transform, HideFlags.HideAndDontSave);
+        clone.GetComponent<Unit>().Entity.GUID = DatabaseID.NewID();
+        if (clone.GetComponentInChildren<GooglyEye>())
         {
-            UnityEngine.Object.DestroyImmediate(gameObject2.GetComponentInChildren<GooglyEye>().gameObject);
-            if (gameObject2.GetComponentInChildren<GooglyEye>()) UnityEngine.Object.DestroyImmediate(gameObject2.GetComponentInChildren<GooglyEye>().gameObject);
+            UnityEngine.Object.DestroyImmediate(clone.GetComponentInChildren<GooglyEye>().gameObject);
+            if (clone.GetComponentInChildren<GooglyEye>()) UnityEngine.Object.DestroyImmediate(clone.GetComponentInChildren<GooglyEye>().gameObject);
         }
-        HighlightingSystem.Highlighter hl = gameObject2.GetComponentInChildren<HighlightingSystem.Highlighter>();
+        HighlightingSystem.Highlighter hl = clone.GetComponentInChildren<HighlightingSystem.Highlighter>();
         if (hl != null)
         {
             UnityEngine.Object.Destroy(hl);
         }
-        组("UnitBases").Add(gameObject2);
-        return gameObject2;
+        组("UnitBases").Add(clone);
+        return clone;
     }
 
     public static GameObject CreateWeapon(string weaponNameToClone, string name)
@@ -237,16 +237,16 @@ public class SLMATool
         GameObject gameObject = new GameObject();
         gameObject.SetActive(false);
         SetFlagsChildren(gameObject.transform, HideFlags.HideAndDontSave);
-        GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>((GameObject)SLMALoader.SDic["weapons"][weaponNameToClone]);
-        gameObject2.transform.SetParent(gameObject.transform);
-        SetFlagsChildren(gameObject2.transform, HideFlags.HideAndDontSave);
-        gameObject2.name = name;
-        gameObject2.GetComponent<WeaponItem>().Entity.Name = name;
-        gameObject2.GetComponent<WeaponItem>().Entity.GUID = DatabaseID.NewID();
-        组("Weapons").Add(gameObject2);
+        GameObject clone = UnityEngine.Object.Instantiate<GameObject>((GameObject)SLMALoader.SDic["weapons"][weaponNameToClone]);
+        clone.transform.SetParent(gameObject.transform);
+        SetFlagsChildren(clone.transform, HideFlags.HideAndDontSave);
+        clone.name = name;
+        clone.GetComponent<WeaponItem>().Entity.Name = name;
+        clone.GetComponent<WeaponItem>().Entity.GUID = DatabaseID.NewID();
+        组("Weapons").Add(clone);
 
-        SLMADic[name] = gameObject2;
-        return gameObject2;
+        SLMADic[name] = clone;
+        return clone;
     }
 
     public static void EditMeleeWeapon(GameObject gameObject, float cooldown, float range, float damage, float force, float shake, float parry)
@@ -280,49 +280,49 @@ public class SLMATool
     public static TABSCampaignAsset CreateCampaign(string name, int campaignToClone)
     {
         List<TABSCampaignAsset> OfCampaigns = (LandfallUnitDatabase.GetDatabase().GetField<LandfallUnitDatabase>("Campaigns") as List<TABSCampaignAsset>);
-        TABSCampaignAsset vs = UnityEngine.Object.Instantiate<TABSCampaignAsset>(OfCampaigns[campaignToClone]);
-        vs.Entity.GUID = DatabaseID.NewID();
-        OfCampaigns.Add(vs);
-        vs.Entity.Name = name;
-        SLMADic[name] = vs;
-        return vs;
+        TABSCampaignAsset clone = UnityEngine.Object.Instantiate<TABSCampaignAsset>(OfCampaigns[campaignToClone]);
+        clone.Entity.GUID = DatabaseID.NewID();
+        OfCampaigns.Add(clone);
+        clone.Entity.Name = name;
+        SLMADic[name] = clone;
+        return clone;
     }
 
     public static TABSCampaignLevelAsset CreateCampaignLevel(string name, int campaignLevelToClone)
     {
         List<TABSCampaignLevelAsset> list = (LandfallUnitDatabase.GetDatabase().GetField<LandfallUnitDatabase>("CampaignLevels") as List<TABSCampaignLevelAsset>);
-        TABSCampaignLevelAsset vs = UnityEngine.Object.Instantiate<TABSCampaignLevelAsset>(list[campaignLevelToClone]);
-        vs.Entity.GUID = DatabaseID.NewID();
-        list.Add(vs);
-        vs.Entity.Name = name;
-        SLMADic[name] = vs;
-        return vs;
+        TABSCampaignLevelAsset clone = UnityEngine.Object.Instantiate<TABSCampaignLevelAsset>(list[campaignLevelToClone]);
+        clone.Entity.GUID = DatabaseID.NewID();
+        list.Add(clone);
+        clone.Entity.Name = name;
+        SLMADic[name] = clone;
+        return clone;
     }
     public static GameObject CreateClothing(string name, GameObject clothingToClone)
     {
         GameObject gameObject = new GameObject();
         gameObject.SetActive(false);
         SetFlagsChildren(gameObject.transform, HideFlags.HideAndDontSave);
-        GameObject vs = UnityEngine.Object.Instantiate<GameObject>(clothingToClone);
-        vs.transform.SetParent(gameObject.transform);
-        SetFlagsChildren(vs.transform, HideFlags.HideAndDontSave);
-        vs.GetComponent<PropItem>().Entity.GUID = DatabaseID.NewID();
+        GameObject clone = UnityEngine.Object.Instantiate<GameObject>(clothingToClone);
+        clone.transform.SetParent(gameObject.transform);
+        SetFlagsChildren(clone.transform, HideFlags.HideAndDontSave);
+        clone.GetComponent<PropItem>().Entity.GUID = DatabaseID.NewID();
         List<GameObject> CP = 组("CharacterProps");
-        CP.Add(vs);
-        vs.name = name;
-        SLMADic[name] = vs;
-        return vs;
+        CP.Add(clone);
+        clone.name = name;
+        SLMADic[name] = clone;
+        return clone;
     }
 
-    public static MapAsset CreateMap(string name, int campaignToClone)
+    public static MapAsset CreateMap(string name, int mapToClone)
     {
-        List<MapAsset> OfCampaigns = (LandfallUnitDatabase.GetDatabase().GetField<LandfallUnitDatabase>("Maps") as List<MapAsset>);
-        MapAsset vs = UnityEngine.Object.Instantiate<MapAsset>(OfCampaigns[campaignToClone]);
-        vs.Entity.GUID = DatabaseID.NewID();
-        OfCampaigns.Add(vs);
-        vs.Entity.Name = name;
-        SLMADic[name] = vs;
-        return vs;
+        List<MapAsset> maps = (LandfallUnitDatabase.GetDatabase().GetField<LandfallUnitDatabase>("Maps") as List<MapAsset>);
+        MapAsset clone = UnityEngine.Object.Instantiate<MapAsset>(maps[mapToClone]);
+        clone.Entity.GUID = DatabaseID.NewID();
+        maps.Add(clone);
+        clone.Entity.Name = name;
+        SLMADic[name] = clone;
+        return clone;
     }
     public static void UnitRiders(UnitBlueprint unit, UnitBlueprint[] units)
     {

@@ -19,18 +19,18 @@ public class UnitEditDispatcher : MonoBehaviour
     public static Action<GameObject, CharacterItem, PropItemData, Landfall.TABS.Unit, int, LandfallContentDatabase> EditClothes;
     public void Start()
     {
-        LandfallContentDatabase v = ContentDatabase.Instance().LandfallContentDatabase;
+        LandfallContentDatabase contentDatabase = ContentDatabase.Instance().LandfallContentDatabase;
         if (gameObject.GetComponent<WeaponItem>())
         {
-            EditWeapons?.Invoke(gameObject, gameObject.transform.root.gameObject.GetComponent<Landfall.TABS.Unit>().Team, gameObject.transform.root.gameObject.GetComponent<Landfall.TABS.Unit>(), gameObject.GetComponent<MeleeWeapon>(), gameObject.GetComponent<RangeWeapon>(), v);
+            EditWeapons?.Invoke(gameObject, gameObject.transform.root.gameObject.GetComponent<Landfall.TABS.Unit>().Team, gameObject.transform.root.gameObject.GetComponent<Landfall.TABS.Unit>(), gameObject.GetComponent<MeleeWeapon>(), gameObject.GetComponent<RangeWeapon>(), contentDatabase);
         }
         if (gameObject.GetComponent<ProjectileHit>())
         {
-            EditProjectiles?.Invoke(gameObject, gameObject.GetComponent<ProjectileHit>(), GetComponentInChildren<TeamHolder>().spawner.GetComponent<Landfall.TABS.Unit>(), v);
+            EditProjectiles?.Invoke(gameObject, gameObject.GetComponent<ProjectileHit>(), GetComponentInChildren<TeamHolder>().spawner.GetComponent<Landfall.TABS.Unit>(), contentDatabase);
         }
         if (gameObject.GetComponent<Landfall.TABS.Unit>())
         {
-            CodeAfterSpawn?.Invoke(gameObject.GetComponent<Landfall.TABS.Unit>(), v);
+            CodeAfterSpawn?.Invoke(gameObject.GetComponent<Landfall.TABS.Unit>(), contentDatabase);
         }
         if (gameObject.GetComponent<SpecialAbility>())
         {
@@ -48,7 +48,7 @@ public class UnitEditDispatcher : MonoBehaviour
                     CombatPos = CombatList.IndexOf(CombatList[i]);
                 }
             }
-            EditCombatMoves?.Invoke(gameObject, CombatPos, gameObject.transform.root.gameObject.GetComponent<Landfall.TABS.Unit>(), v);
+            EditCombatMoves?.Invoke(gameObject, CombatPos, gameObject.transform.root.gameObject.GetComponent<Landfall.TABS.Unit>(), contentDatabase);
         }
         if (gameObject.GetComponent<PropItem>())
         {
@@ -66,7 +66,7 @@ public class UnitEditDispatcher : MonoBehaviour
                     PropsPos = PropsList.IndexOf(PropsList[i]);
                 }
             }
-            EditClothes?.Invoke(gameObject, gameObject.GetComponent<CharacterItem>(), gameObject.GetComponent<CharacterItem>().PropData, gameObject.transform.root.gameObject.GetComponent<Landfall.TABS.Unit>(), PropsPos, v);
+            EditClothes?.Invoke(gameObject, gameObject.GetComponent<CharacterItem>(), gameObject.GetComponent<CharacterItem>().PropData, gameObject.transform.root.gameObject.GetComponent<Landfall.TABS.Unit>(), PropsPos, contentDatabase);
         }
     }
 }

@@ -11,13 +11,13 @@ namespace SLMA
 {
     public class UPool
     {//ObjectPool
-    	private GameObject daddy;
-    	public GameObject Pooler {get{return daddy;} }
+    	private GameObject poolParent;
+    	public GameObject Pooler {get{return poolParent;} }
         private Dictionary<string, GameObject> dic = new Dictionary<string, GameObject>();
         private UPool()
         {
-            daddy = new GameObject{hideFlags = HideFlags.HideAndDontSave};
-            daddy.SetActive(false);
+            poolParent = new GameObject{hideFlags = HideFlags.HideAndDontSave};
+            poolParent.SetActive(false);
 
         }
         public void RemoveObject(string name)
@@ -42,8 +42,8 @@ namespace SLMA
             GameObject thisobj = obj;
             if (obj)
             {
-                if (makeCopy) thisobj = UnityEngine.Object.Instantiate<GameObject>(obj, daddy.transform);
-                else thisobj.transform.SetParent(daddy.transform);
+                if (makeCopy) thisobj = UnityEngine.Object.Instantiate<GameObject>(obj, poolParent.transform);
+                else thisobj.transform.SetParent(poolParent.transform);
                 IDatabaseEntity entity = thisobj.GetComponentInChildren<IDatabaseEntity>();
 
                 //HIDE
@@ -103,10 +103,10 @@ namespace SLMA
         {
             get
             {
-                Assembly ass = Assembly.GetCallingAssembly();
-                if (!instances.ContainsKey(ass)) instances.Add(ass, new UPool());
-                else if (instances[ass] == null) instances[ass] = new UPool();
-                return instances[ass];
+                Assembly assembly = Assembly.GetCallingAssembly();
+                if (!instances.ContainsKey(assembly)) instances.Add(assembly, new UPool());
+                else if (instances[assembly] == null) instances[assembly] = new UPool();
+                return instances[assembly];
             }
         }
         private static Dictionary<Assembly, UPool> instances = new Dictionary<Assembly, UPool>();
